@@ -1,0 +1,93 @@
+using System;
+using BelveNex.Recorder.Core.Helpers;
+using BelveNex.Utilities.v11;
+using GalaSoft.MvvmLight.Messaging;
+
+namespace BelveNex.Recorder.Core.ViewModels.Comment
+{
+    /// <summary>
+    /// View Model Comments
+    /// </summary>
+    public class CommentViewModel : StepViewModelBase
+    {
+        private string _AMLMarkup = string.Empty;
+
+        #region Constructor
+
+        /// <summary>
+        /// Comment view model constructor.
+        /// </summary>
+        /// <param name="pluginCoordinator"></param>
+        /// <param name="messenger"></param>
+        /// <param name="exceptionManager"></param>
+        /// <exception cref="ArgumentNullException"></exception>
+        public CommentViewModel(BelveNex.Tasks.Comment commentStep, IRecorderPluginCoordinator pluginCoordinator, IMessenger messenger, IExceptionManager exceptionManager)
+            : base(pluginCoordinator, messenger, exceptionManager)
+        {
+            if (commentStep == null)
+                throw new ArgumentNullException("commentStep");
+
+            try
+            {
+                // The comment body holds a RECORDINGID attribute, and it is cut out of the shown
+                // text.
+                string template = string.Format($@"RECORDINGID=""");
+                int start = commentStep.Body.IndexOf(template);
+                int end = commentStep.Body.IndexOf(@"""", start + template.Length);
+                // Removes from the character before RECORDINGID=" through the closing quote,
+                // taking the space before it too. For example, with start 10 and end 25 it removes
+                // 17 characters starting at 9.
+                this.Comments = string.Format($@"""" + commentStep.Body.Remove(start - 1, (end - start + 2)) + $@"""");
+
+                // The saved form wraps the whole body, recording id included, as a markup comment,
+                // so the step is stored but never run.
+                _AMLMarkup = string.Format($@"<!--" + commentStep.Body + $@"-->");
+            }
+            catch (Exception)
+            { }
+
+        }
+
+        #endregion Constructor
+
+        /// <summary>
+        /// Gets or sets the comments.
+        /// </summary>
+        public string Comments
+        {
+            get;
+            set;
+        }
+
+        /// <summary>
+        /// Overrides base the base class to return a special string as the AML.
+        /// For comments, this will save the embedded comment AML.
+        /// </summary>
+        public override string AMLMarkup
+        {
+            get
+            {
+                return _AMLMarkup;
+            }
+        }
+
+        /// <summary>
+        /// Comment steps are not run, so the comment AML is returned as is.
+        /// </summary>
+        public override string RunTimeAMLMarkup
+        {
+            get { return _AMLMarkup; }
+        }
+
+        /// <summary>
+        /// We don't run in comment steps.
+        /// </summary>
+        public override bool ShowRun
+        {
+            get
+            {
+                return false;
+            }
+        }
+    }
+}
