@@ -4,17 +4,12 @@ using System.Windows;
 using BelveNex.Plugins;
 using BelveNex.Tasks;
 
-using BelveNex.Utilities.WinApi.Shell;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using BelveNex.Recorder.Core.Helpers.UI;
 using CommonServiceLocator;
 
-using BelveNex.ExpressionBuilder.Nodes;
 
 
-using BelveNex.Recorder.Core.Scripting;
-using BelveNex.Interpreter.Components;
-using BelveNex.Recorder.ObjectModels;
 
 
 namespace BelveNex.Recorder.Core.Helpers

@@ -46,7 +46,7 @@ namespace BelveNex.Recorder.Core.ViewModels
                 if (RecorderStepConstruct.StepLabel != value && !string.IsNullOrWhiteSpace(value))
                 {
                     RecorderStepConstruct.StepLabel = value;
-                    RaisePropertyChanged("StepLabel", raisePropertyImmediately: true);
+                    RaisePropertyChanged("StepLabel", true);
                 }
             }
         }

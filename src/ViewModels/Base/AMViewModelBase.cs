@@ -57,7 +57,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Base
         {
             XmlDocument xmlDocument = new XmlDocument {PreserveWhitespace = true};
 
-            if (iStep is Comment comment)
+            if (iStep is BelveNex.Tasks.Comment comment)
             {
                 // Dashes are escaped first because an XML comment cannot hold "--"; they are
                 // restored when the body is written back.

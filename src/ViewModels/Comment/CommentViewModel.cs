@@ -27,21 +27,21 @@ namespace BelveNex.Recorder.Core.ViewModels.Comment
             if (commentStep == null)
                 throw new ArgumentNullException("commentStep");
 
+            // The saved form wraps the whole body, recording id included, as a markup comment,
+            // so the step is stored but never run.
+            _AMLMarkup = $@"<!--" + commentStep.Body + $@"-->";
+
             try
             {
-                // The comment body holds a RECORDINGID attribute, and it is cut out of the shown
-                // text.
+                // The comment body may hold a RECORDINGID attribute, and it is cut out of the
+                // shown text; a body without one is shown whole.
                 string template = string.Format($@"RECORDINGID=""");
                 int start = commentStep.Body.IndexOf(template);
-                int end = commentStep.Body.IndexOf(@"""", start + template.Length);
+                int end = start < 0 ? start : commentStep.Body.IndexOf(@"""", start + template.Length);
                 // Removes from the character before RECORDINGID=" through the closing quote,
                 // taking the space before it too. For example, with start 10 and end 25 it removes
                 // 17 characters starting at 9.
-                this.Comments = string.Format($@"""" + commentStep.Body.Remove(start - 1, (end - start + 2)) + $@"""");
-
-                // The saved form wraps the whole body, recording id included, as a markup comment,
-                // so the step is stored but never run.
-                _AMLMarkup = string.Format($@"<!--" + commentStep.Body + $@"-->");
+                this.Comments = $@"""" + (start < 0 ? commentStep.Body : commentStep.Body.Remove(start - 1, (end - start + 2))) + $@"""";
             }
             catch (Exception)
             { }

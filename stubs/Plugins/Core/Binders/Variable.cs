@@ -1,0 +1,7 @@
+// Stand-in for the Core plugin's variable binder: the properties are saved to and loaded from the step's AML.
+namespace BelveNex.Plugins.Core.Binders.Variable
+{
+    public class CreateVariableBinder : GenericBinder
+    {
+    }
+}
