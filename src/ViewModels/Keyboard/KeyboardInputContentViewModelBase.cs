@@ -35,7 +35,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Keyboard
         /// Returns the nested command bindings.
         /// </summary>
         /// <returns></returns>
-        internal override IEnumerable<(AmlParam aml, IDataBinder binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             var taskSteps = new List<(AmlParam, IDataBinder)>();
             var activityInfo = this.PluginCoordinator.KeyboardInputActivityInfo;

@@ -84,7 +84,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Keyboard
         /// Builds the input tags.
         /// </summary>
         /// <returns></returns>
-        internal override IEnumerable<(AmlParam aml, IDataBinder binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             var taskSteps = new List<(AmlParam, IDataBinder)>();
 

@@ -13,18 +13,16 @@ namespace BelveNex.Recorder.Core.ViewModels.Keyboard
     /// <summary>
     /// Edits a type-keys step that sends one special key, picked from the Windows system keys.
     /// </summary>
-    public class SpecialKeysContentViewModel : KeyboardContentViewModelBase
+    public partial class SpecialKeysContentViewModel : KeyboardInputContentViewModelBase
     {
         private BaseControlKeys m_SelectedBaseUnit;
         private WindowsSystemKeys m_SelectedWindowsSystemKey;
 
-        public SpecialKeysContentViewModel(IRecorderPluginCoordinator pluginCoordinator,
-            IMessenger messenger, IHelpManager helpManager)
-            : base(pluginCoordinator, messenger, helpManager)
-        {
-            this.SelectedBaseUnit = BaseControlKeys.Ctrl;
-            this.SelectedWindowsSystemKey = WindowsSystemKeys.Backspace;
-        }
+        /// <summary>
+        /// The marker of each Windows system key: the plugin's marker of the special key of the same name.
+        /// </summary>
+        private readonly Dictionary<WindowsSystemKeys, string> m_ExtendedKeyDictionary = System.Enum.GetValues<WindowsSystemKeys>().ToDictionary(k => k,
+            k => Plugins.Dissection.Activities.Input.SendKeystrokesActivity.GetDefaultMarker(System.Enum.Parse<Plugins.Dissection.SpecialKey>(k.ToString())));
 
         public BaseControlKeys SelectedBaseUnit
         {
@@ -42,38 +40,38 @@ namespace BelveNex.Recorder.Core.ViewModels.Keyboard
             set
             {
                 this.m_SelectedWindowsSystemKey = value;
-                // Choosing a key also replaces StringToSend through the extended key table; a key
+                // Choosing a key also replaces Keystrokes through the extended key table; a key
                 // missing from that table throws.
-                this.StringToSend = this.m_ExtendedKeyDictionary[value];
+                this.Keystrokes = this.m_ExtendedKeyDictionary[value];
 
                 this.RaisePropertyChanged("SelectedWindowsSystemKey");
             }
         }
 
         /// <summary>
-        /// An empty StringToSend produces no step at all.
+        /// An empty Keystrokes produces no step at all.
         /// </summary>
-        internal override IEnumerable<(AmlParam param, IDataBinder binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             List<(AmlParam param, IDataBinder binder)> stepInfoConstructs = new List<(AmlParam param, IDataBinder binder)>();
-            if (!string.IsNullOrEmpty(this.StringToSend))
+            if (!string.IsNullOrEmpty(this.Keystrokes))
             {
-                ActivityInfo activityInfo = this.PluginCoordinator.InputTypeKeysActivityInfo;
+                ActivityInfo activityInfo = this.PluginCoordinator.KeyboardInputActivityInfo;
                 ContextStub context = new ContextStub { Info = activityInfo };
                 AmlParam param = AmPluginComponent.CreateParam(activityInfo);
 
-                var keysBinder = this.m_IncomingBinders.Keys.FirstOrDefault(b => b is TypeKeysBinder) as TypeKeysBinder;
+                var keysBinder = this.m_IncomingBinders.Keys.FirstOrDefault(b => b is SendKeystrokesBinder) as SendKeystrokesBinder;
 
                 if (isRuntimeAml || keysBinder == null)
                 {
-                    keysBinder = (TypeKeysBinder) this.CreateBinder(activityInfo);
+                    keysBinder = (SendKeystrokesBinder) this.CreateBinder(activityInfo);
                 }
                 else
                 {
                     param = this.m_IncomingBinders[keysBinder].StepParam;
                 }
 
-                keysBinder.Keys = this.StringToSend;
+                keysBinder.Keystrokes = this.Keystrokes;
                 keysBinder.Save(param, context);
 
                 stepInfoConstructs.Add((param, keysBinder));
@@ -90,15 +88,15 @@ namespace BelveNex.Recorder.Core.ViewModels.Keyboard
                 ActivityInfo activityInfo = pluginCoordinator.GetActivityInfo(param);
                 context.Info = activityInfo;
                 var binder = this.CreateBinder(activityInfo);
-                // Only a type-keys step is loaded; the key text is restored into StringToSend, but
+                // Only a send-keystrokes step is loaded; the key text is restored into Keystrokes, but
                 // SelectedWindowsSystemKey keeps its default.
-                if (binder is TypeKeysBinder)
+                if (binder is SendKeystrokesBinder)
                 {
-                    var castBinder = (TypeKeysBinder)binder;
+                    var castBinder = (SendKeystrokesBinder)binder;
                     param.Activity = activityInfo;
                     param.ApplyActivityConstraints();
                     castBinder.Load(param, context);
-                    this.StringToSend = castBinder.Keys;
+                    this.Keystrokes = castBinder.Keystrokes;
 
                     this.m_IncomingBinders.Add(castBinder,
                         new Constructs.TaskStepInfoConstruct

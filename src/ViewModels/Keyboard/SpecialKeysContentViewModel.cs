@@ -17,7 +17,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Keyboard
     /// <summary>
     /// View model for the Special Keys mode of the keyboard action.
     /// </summary>
-    public class SpecialKeysContentViewModel : KeyboardInputContentViewModelBase
+    public partial class SpecialKeysContentViewModel : KeyboardInputContentViewModelBase
     {
         /// <summary>
         /// None key descriptor.
@@ -64,6 +64,8 @@ namespace BelveNex.Recorder.Core.ViewModels.Keyboard
             BelveNex.Utilities.v11.IHelpManager helpManager)
             : base(pluginCoordinator, messenger, helpManager)
         {
+            this.SelectedBaseUnit = BaseControlKeys.Ctrl;
+            this.SelectedWindowsSystemKey = WindowsSystemKeys.Backspace;
         }
 
         /// <summary>
@@ -110,6 +112,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Keyboard
                 if (specialKey == BelveNex.Plugins.Dissection.SpecialKey.None || specialKey == BelveNex.Plugins.Dissection.SpecialKey.CtrlAltDelete)
                 {
                     this.SpecialKey = NoneKeyDescriptor;
+                    return;
                 }
 
                 // Menu items can be single keys or categories, so both are flattened into one list

@@ -63,7 +63,7 @@ public class WaitDurationViewModel : StepContentViewModelBase
 
 	#region Methods
 
-	internal override IEnumerable<(AmlParam Param, IDataBinder Binder)> BuildInputTags(bool isRuntimeAml)
+	internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
 	{
 		List<(AmlParam, IDataBinder)> results = new List<(AmlParam, IDataBinder)>();
 		//create the new activity info
@@ -147,7 +147,7 @@ public class WaitDurationViewModel : StepContentViewModelBase
 		AreDelayUnitsInvalid = string.IsNullOrWhiteSpace(DelayUnits);
 		if (AreDelayUnitsInvalid)
 		{
-			ValidationErrors.Add(Recorder.R.SpecifyDelay);
+			ValidationErrors.Add(Resources.Recorder.Recorder.R.SpecifyDelay);
 		}
 		return !AreDelayUnitsInvalid;
 	}

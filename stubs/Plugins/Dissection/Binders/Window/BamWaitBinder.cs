@@ -3,5 +3,8 @@ namespace BelveNex.Plugins.Dissection.Binders.Window
 {
     public class BamWaitBinder : GenericBinder
     {
+        public string WindowTitle { get; set; }
+
+        public bool IsFilteredByWindowTitle { get; set; }
     }
 }
