@@ -6,6 +6,7 @@ using System.Windows.Media;
 using BelveNex.ExpressionBuilder;
 using BelveNex.Recorder.Core.Adorners;
 using BelveNex.Recorder.Core.Behaviors;
+using BelveNex.Recorder.Core.Helpers;
 using BelveNex.Recorder.Core.ViewModels;
 using BelveNex.Recorder.Core.ViewModels.Base;
 

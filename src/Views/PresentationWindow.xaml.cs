@@ -107,7 +107,7 @@ namespace BelveNex.Recorder.Core.Views
             DependencyObject label = WPFHelper.GetParentDependencyObjectFromVisualTree(e.OriginalSource as DependencyObject, typeof(TextBlock));
             if (label != null)
             {
-                var txt = e.OriginalSource as TextBlock;
+                var txt = label as TextBlock;
                 //  ignore mouse down on text block specific texts
                 if (txt.Text.Equals(RecorderResources.R.WelcomeMessage6) || txt.Text.Equals(RecorderResources.R.WelcomeMessage15))
                     return;

@@ -24,7 +24,17 @@ namespace BelveNex.Plugins
 
         protected virtual void InitializeActionModels()
         {
-            var activityTypes = typeof(PluginCoordinator).Assembly.GetTypes()
+            global::System.Type[] types;
+            try
+            {
+                types = typeof(PluginCoordinator).Assembly.GetTypes();
+            }
+            catch (global::System.Reflection.ReflectionTypeLoadException e)
+            {
+                // The WPF stand-ins of this assembly do not load where WPF is missing (Linux).
+                types = e.Types.Where(t => t != null).ToArray();
+            }
+            var activityTypes = types
                 .Where(t => t.IsSubclassOf(typeof(ActivityInfo)) && !t.IsAbstract);
             foreach (var type in activityTypes)
             {
