@@ -11,7 +11,6 @@ using BelveNex.Utilities.WinApi;
 using BelveNex.Accessibility;
 using BelveNex.Accessibility.UI;
 using BelveNex.Accessibility.UI.Bindings;
-using BelveNex.Recorder.Core.Controls;
 using BelveNex.Recorder.Core.Helpers.UI;
 
 using CommonServiceLocator;

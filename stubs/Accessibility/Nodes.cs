@@ -48,6 +48,7 @@ namespace BelveNex.Accessibility
     {
         IWindow Window { get; }
         INode Parent { get; }
+        IEnumerable<INode> Children { get; }
         BoundingRect BoundingRectangle { get; }
         IEnumerable<AccessibleProperty> Properties { get; }
         IEnumerable<AccessibleProperty> BrowserProperties { get; }

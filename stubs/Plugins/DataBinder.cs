@@ -53,7 +53,8 @@ namespace BelveNex.Plugins
         {
             if (value is bool flag)
                 return AmlUtilities.StringFromBoolean(flag);
-            return Convert.ToString(value, CultureInfo.InvariantCulture);
+            // Null stays null, so Set removes the attribute (Convert.ToString would give "").
+            return value == null ? null : Convert.ToString(value, CultureInfo.InvariantCulture);
         }
 
         private static object FromString(string text, Type type)

@@ -152,6 +152,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
 
                 if (interactBinder.SelectType == SelectAction.Select) action = ControlInteractAction.Select;
                 else if (interactBinder.SelectType == SelectAction.SelectIf) action = ControlInteractAction.SelectIf;
+                else if (interactBinder.SelectType == SelectAction.SelectItem) action = ControlInteractAction.SelectItem;
             }
             else if (attrib.BinderType == typeof(BamSetTextBinder))
             {
@@ -191,7 +192,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
 
         /// <summary>
         /// True only for a live control that implements IShowable; always false when editing a
-        /// saved step, so SelectItem then gets no content view model.
+        /// saved step, so SelectItem then gets a content view model without items to pick from.
         /// </summary>
         private bool IsControlShowable { get; set; }
 
@@ -271,6 +272,10 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                         {
                             ItemsContext = this.ChildrenContext
                         };
+                    }
+                    else
+                    {
+                        contentViewModel = new SelectMenuItemViewModel(this.PluginCoordinator, this.MessengerInstance, this._helpManager);
                     }
                 }
                 else if (this.m_SelectedAction == ControlInteractAction.SelectListItem)

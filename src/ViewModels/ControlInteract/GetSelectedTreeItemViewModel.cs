@@ -73,7 +73,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
         /// Returns one or two steps, in the order they are saved: an optional create-variable step,
         /// then the get-selected-tree-item step. LoadStep depends on this order.
         /// </summary>
-        internal override IEnumerable<(AmlParam amlParam, IDataBinder binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             List<(AmlParam amlParam, IDataBinder binder)> results = new List<(AmlParam amlParam, IDataBinder binder)>();
 

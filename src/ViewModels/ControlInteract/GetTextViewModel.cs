@@ -1,8 +1,6 @@
 using BelveNex.Accessibility;
-using BelveNex.Expressions.Builder;
 using BelveNex.Plugins;
 using BelveNex.Plugins.Core.Binders;
-using BelveNex.Plugins.Core.Binders.ControlInteract;
 using BelveNex.Plugins.Core.Binders.Variable;
 using BelveNex.Plugins.Dissection.Binders;
 using BelveNex.Plugins.Dissection.Binders.Interactivity;
@@ -10,7 +8,6 @@ using BelveNex.Recorder.Core.Constructs;
 using BelveNex.Recorder.Core.GUIContext;
 using BelveNex.Recorder.Core.Helpers;
 using BelveNex.Tasks;
-using BelveNex.Utilities.Extensions;
 using BelveNex.Utilities.v11;
 using GalaSoft.MvvmLight.Messaging;
 using System;

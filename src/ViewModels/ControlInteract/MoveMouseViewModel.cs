@@ -55,7 +55,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
         /// Returns the move step first and, unless the click action is None, the click step second;
         /// LoadStep reads them back in that same order.
         /// </summary>
-        internal override IEnumerable<(AmlParam param, IDataBinder binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             List<(AmlParam param, IDataBinder binder)> stepInfoConstructs = new List<(AmlParam param, IDataBinder binder)>();
 
@@ -112,22 +112,22 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                 }
 
                 // Single is the fallback, and the None case cannot be reached inside this branch.
-                ClickType clickType = ClickType.Single;
+                ClickType clickType = ClickType.SingleClick;
                 switch (this.SelectedClickAction)
                 {
                     case MouseClickType.None:
                         break;
                     case MouseClickType.SingleClick:
-                        clickType = ClickType.Single;
+                        clickType = ClickType.SingleClick;
                         break;
                     case MouseClickType.DoubleClick:
-                        clickType = ClickType.Double;
+                        clickType = ClickType.DoubleClick;
                         break;
                     case MouseClickType.HoldButton:
-                        clickType = ClickType.Hold;
+                        clickType = ClickType.HoldButton;
                         break;
                     case MouseClickType.ReleaseButton:
-                        clickType = ClickType.Release;
+                        clickType = ClickType.ReleaseButton;
                         break;
                 }
                 
@@ -205,16 +205,16 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                         // A click type not listed here leaves the previous selection in place.
                         switch (castBinder.Click)
                         {
-                            case ClickType.Single:
+                            case ClickType.SingleClick:
                                 this.SelectedClickAction = MouseClickType.SingleClick;
                                 break;
-                            case ClickType.Double:
+                            case ClickType.DoubleClick:
                                 this.SelectedClickAction = MouseClickType.DoubleClick;
                                 break;
-                            case ClickType.Hold:
+                            case ClickType.HoldButton:
                                 this.SelectedClickAction = MouseClickType.HoldButton;
                                 break;
-                            case ClickType.Release:
+                            case ClickType.ReleaseButton:
                                 this.SelectedClickAction = MouseClickType.ReleaseButton;
                                 break;
                         }

@@ -134,7 +134,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
         /// original parameter are reused so the saved step keeps its identity. Runtime output
         /// always starts from a new binder and parameter.
         /// </summary>
-        internal override IEnumerable<(AmlParam amlParam, IDataBinder binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             List<(AmlParam amlParam, IDataBinder binder)> results = new List<(AmlParam amlParam, IDataBinder binder)>();
 

@@ -12,7 +12,6 @@ using BelveNex.Resources.Recorder;
 using BelveNex.Utilities.v11;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
-using PropertyChanged;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,9 +21,8 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
 {
     /// <summary>
     /// View model for choosing one entry from a menu built out of the captured control tree and
-    /// saving it as a plain select step.
+    /// saving it as a select-item step.
     /// </summary>
-    [ImplementPropertyChanged]
     public class SelectMenuItemViewModel : ControlInteractContentViewModelBase
     {
         private LiveNodeBinding _itemsContext;
@@ -34,7 +32,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
         /// Placeholder shown before any choice; its IsDefault flag is what Validate treats as
         /// "nothing chosen".
         /// </summary>
-        private IMenuItem _menuItem = new MenuItem { Label = Recorder.R.SelectValue, IsDefault = true };
+        private IMenuItem _menuItem = new MenuItem { Label = Resources.Recorder.Recorder.R.SelectValue, IsDefault = true };
 
         public SelectMenuItemViewModel(IRecorderPluginCoordinator pluginCoordinator,
                                           IMessenger messenger,
@@ -183,9 +181,10 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
         }
 
         /// <summary>
-        /// Builds a select-item step; the SelectMenuItem screen always saves SelectType Select.
+        /// Builds a select-item step; the SelectMenuItem screen always saves SelectType SelectItem, so
+        /// the step reopens in this screen.
         /// </summary>
-        internal override IEnumerable<(AmlParam step, IDataBinder binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             var result = new List<(AmlParam step, IDataBinder binder)>();
 
@@ -226,7 +225,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                 controlStep.ObjectProperties.Add(new ObjectPropertyBinding(oProperty.Name, (oProperty.Value ?? string.Empty).Replace("%", "%%"), oProperty.IsEnabled));
             }
 
-            controlStep.SelectType = SelectAction.Select;
+            controlStep.SelectType = SelectAction.SelectItem;
 
             controlStep.Save(step, context);
 
@@ -263,6 +262,10 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                     {
                         ControlProperties.Add(new AccessibleProperty(oProperty.Name, oProperty.Value, oProperty.IsEnabled));
                     }
+
+                    // The saved step was made from a chosen entry; without the live control it is
+                    // shown by the entry's Name property.
+                    MenuItem = new MenuItem { Label = ControlProperties.FirstOrDefault(p => p.Name == "Name")?.Value };
                 }
             }
         }
@@ -278,7 +281,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
 
             if (IsMenuItemInValid)
             {
-                ValidationErrors.Add(Recorder.R.SpecifyItem);
+                ValidationErrors.Add(Resources.Recorder.Recorder.R.SpecifyItem);
             }
 
             return !IsMenuItemInValid;

@@ -4,7 +4,6 @@ using BelveNex.Resources.Recorder;
 using BelveNex.Recorder.Core.GUIContext;
 using BelveNex.Recorder.Core.Helpers;
 using GalaSoft.MvvmLight.Messaging;
-using PropertyChanged;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,7 +18,6 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
     /// <summary>
     /// View model for selecting an item either always or only when an expression holds.
     /// </summary>
-    [ImplementPropertyChanged]
     public class SelectViewModel : ControlInteractContentViewModelBase
     {
         public SelectViewModel(IRecorderPluginCoordinator pluginCoordinator,
@@ -53,7 +51,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
         }
 
 
-        internal override IEnumerable<(AmlParam step, IDataBinder binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             var result = new List<(AmlParam step, IDataBinder binder)>();
 
@@ -170,7 +168,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                 IsExpressionInvalid = string.IsNullOrWhiteSpace(Expression);
 
                 if (IsExpressionInvalid)
-                    ValidationErrors.Add(Recorder.R.SpecifyExpression);
+                    ValidationErrors.Add(Resources.Recorder.Recorder.R.SpecifyExpression);
             }
 
             return !IsExpressionInvalid;

@@ -4,7 +4,6 @@ using BelveNex.Resources.Recorder;
 using BelveNex.Recorder.Core.GUIContext;
 using BelveNex.Recorder.Core.Helpers;
 using GalaSoft.MvvmLight.Messaging;
-using PropertyChanged;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,7 +19,6 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
     /// View model for checking, unchecking or toggling a checkbox, optionally only when an
     /// expression holds.
     /// </summary>
-    [ImplementPropertyChanged]
     public class SetCheckboxViewModel : ControlInteractContentViewModelBase
     {
         public SetCheckboxViewModel(IRecorderPluginCoordinator pluginCoordinator,
@@ -59,7 +57,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
 
 
 
-        internal override IEnumerable<(AmlParam step, IDataBinder binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             var result = new List<(AmlParam step, IDataBinder binder)>();
 
@@ -81,8 +79,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                 step = m_IncomingBinders[checkStep].StepParam;
             }
 
-            // Only the conditional actions write text: CheckIf into CheckIfText and UncheckIf into
-            // UncheckIfText, and the other field is left untouched.
+            // Only the conditional actions write the expression; the others leave it untouched.
             if (SelectedAction == ControlInteractAction.Check)
                 checkStep.CheckType = CheckAction.Check;
             else if (SelectedAction == ControlInteractAction.Uncheck)
@@ -92,12 +89,12 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
             else if (SelectedAction == ControlInteractAction.CheckIf)
             {
                 checkStep.CheckType = CheckAction.CheckIf;
-                checkStep.CheckIfText = Expression;
+                checkStep.Expression = Expression;
             }
             else if (SelectedAction == ControlInteractAction.UncheckIf)
             {
                 checkStep.CheckType = CheckAction.UncheckIf;
-                checkStep.UncheckIfText = Expression;
+                checkStep.Expression = Expression;
             }
             
             checkStep.WindowTitle = WindowTitle;
@@ -163,8 +160,6 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                         SelectedAction = ControlInteractAction.Toggle;
                     else if (controlStep.CheckType == CheckAction.CheckIf)
                     {
-                        // Both conditional types read the text back from Expression rather than
-                        // from the field each one was saved to.
                         SelectedAction = ControlInteractAction.CheckIf;
                         Expression = controlStep.Expression;
                     }
@@ -191,7 +186,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                 IsExpressionInvalid = string.IsNullOrWhiteSpace(Expression);
 
                 if (IsExpressionInvalid)
-                    ValidationErrors.Add(Recorder.R.SpecifyExpression);
+                    ValidationErrors.Add(Resources.Recorder.Recorder.R.SpecifyExpression);
             }
 
             return !IsExpressionInvalid;

@@ -34,7 +34,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
             }
         }
 
-        internal override IEnumerable<(AmlParam Parameter, IDataBinder Binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             var retObj = new List<(AmlParam Parameter, IDataBinder Binder)>();
             var info = this.PluginCoordinator.InteractivitySetTextActivityInfo;

@@ -231,8 +231,8 @@ namespace BelveNex.Recorder.Core.ViewModels.Position
                     var paramToUse = (AmlParam)param.Clone();
 
                     m_IncomingBinders.Add(asWBinder, new TaskStepInfoConstruct() { StepParam = paramToUse, VersionID = m_OriginalSteps[0].VersionId, Enabled = !m_OriginalSteps[0].IsDisabled });
-                    // Reverses the %% escaping, e.g. "50%% done" becomes "50% done" for display.
-                    WindowTitle = (asWBinder.WindowTitle ?? string.Empty).Replace("%%", "%");
+                    // Kept escaped as saved ("50%% done"), since BuildInputTags writes it straight back.
+                    WindowTitle = asWBinder.WindowTitle ?? string.Empty;
                 }
                 else
                 {

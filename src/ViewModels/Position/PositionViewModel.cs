@@ -88,7 +88,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Position
             if (activityAttribute.BinderType == typeof(FocusBinder))
             {
                 var fBinder = (FocusBinder)Activator.CreateInstance(activityAttribute.BinderType);
-                var ctx = new ContextStub();
+                var ctx = new ContextStub { Info = info };
                 fBinder.Load(aml, ctx);
                 m_MousePositioningOptions.Add(new KeyValuePair<MousePositioning, string>(MousePositioning.Window, string.Format(R.MousePositioningWindowFormat, fBinder.WindowTitle)));
 
@@ -104,13 +104,12 @@ namespace BelveNex.Recorder.Core.ViewModels.Position
                 activityAttribute = (ActivityAttribute)info.GetType().GetCustomAttributes(typeof(ActivityAttribute), false).FirstOrDefault();
 
                 mBinder = (MoveMouseBinder)Activator.CreateInstance(activityAttribute.BinderType);
-                ctx = new ContextStub();
                 mBinder.Load(aml, ctx);
             }
             else if (activityAttribute.BinderType == typeof(MoveMouseBinder))
             {
                 mBinder = (MoveMouseBinder)Activator.CreateInstance(activityAttribute.BinderType);
-                var ctx = new ContextStub();
+                var ctx = new ContextStub { Info = info };
                 mBinder.Load(aml, ctx);
             }
 

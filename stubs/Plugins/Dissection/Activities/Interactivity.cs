@@ -18,7 +18,7 @@ namespace BelveNex.Plugins.Dissection.Activities.Interactivity
     {
     }
 
-    [Activity("AMOBJECTFOCUS", BinderType = typeof(BamFocusBinder))]
+    [Activity("AMOBJECTFOCUS", BinderType = typeof(BamMoveMouseToObjectBinder))]
     public class BamFocusActivity : ActivityInfo
     {
     }
@@ -28,7 +28,7 @@ namespace BelveNex.Plugins.Dissection.Activities.Interactivity
     {
     }
 
-    [Activity("AMOBJECTPRESS", BinderType = typeof(BamPressBinder))]
+    [Activity("AMOBJECTPRESS", BinderType = typeof(BamMoveMouseToObjectBinder))]
     public class BamPressActivity : ActivityInfo
     {
     }
