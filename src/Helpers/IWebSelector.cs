@@ -26,6 +26,6 @@ namespace BelveNex.Recorder.Core.Helpers
         int GetRecorderSessionCount();
         bool IsAnyBelvenexSessionAvailable();
         BrowserInfoConstruct GetBrowserInfo(string sessionName);
-        (AmlParam OpenSessionParam, IDataBinder OpenSessionData) GetOpenSessionInfo(string sessionname);
+        (AmlParam Param, IDataBinder Binder) GetOpenSessionInfo(string sessionname);
     }
 }

@@ -4,7 +4,7 @@ using BelveNex.Accessibility;
 using BelveNex.Accessibility.Toolkits.UIAutomation;
 using BelveNex.Accessibility.UI;
 using BelveNex.Recorder.Core.Constructs;
-using BelveNex.Recorder.Core.Controls;
+using BelveNex.Utilities.WinApi;
 using BelveNex.Recorder.Core.ViewModels.Web;
 using BelveNex.Utilities.WinApi.GlobalHook;
 using System;
@@ -258,11 +258,9 @@ namespace BelveNex.Recorder.Core.Helpers
                         // "WebDriverData_<handle>.data".
                         var content = File.ReadAllText(string.Format(template, windowProcess.Item1.ToString()), Encoding.UTF8);
                         // The file content is ";"-separated: service URL, session id, tab info,
-                        // session name. The test checks for more than two parts, yet index 3 is
-                        // also read. With exactly three parts that read throws, and the outer
-                        // catch ends the whole scan.
+                        // session name. A file with fewer than four parts is passed over.
                         var metas = content.Split(';');
-                        if (metas.Length > 2)
+                        if (metas.Length > 3)
                         {
                             var window = Engine.FromWindowHandle(SupportedEngines, windowProcess.Item1);
                             if (window != null)
@@ -271,7 +269,7 @@ namespace BelveNex.Recorder.Core.Helpers
                                 // Only Chrome, Firefox and Edge processes are accepted. Any other
                                 // process name throws, and the throw is swallowed below. Browsers
                                 // already found are kept, but the rest of the scan stops.
-                                var pair = BelveNex.Plugins.Dissection.Shelob.Adapters.BrowserAdapter.BrowserProcessNames.FirstOrDefault(pn => (pn.Key == BelveNex.Plugins.Dissection.Shelob.BrowserType.Chrome || pn.Key == BelveNex.Plugins.Dissection.Shelob.BrowserType.FireFox || pn.Key == BelveNex.Plugins.Dissection.Shelob.BrowserType.Edge) && pn.Value == windowProcess.Item2);
+                                var pair = BelveNex.Plugins.Dissection.Shelob.Adapters.BrowserAdapter.BrowserProcessNames.FirstOrDefault(pn => (pn.Key == BelveNex.Plugins.Dissection.Shelob.BrowserType.Chrome || pn.Key == BelveNex.Plugins.Dissection.Shelob.BrowserType.Firefox || pn.Key == BelveNex.Plugins.Dissection.Shelob.BrowserType.Edge) && pn.Value == windowProcess.Item2);
                                 BelveNex.Plugins.Dissection.Shelob.BrowserType type = BelveNex.Plugins.Dissection.Shelob.BrowserType.Chrome;
                                 if (!string.IsNullOrEmpty(pair.Value))
                                 {
@@ -529,13 +527,13 @@ namespace BelveNex.Recorder.Core.Helpers
                 property = node.BrowserProperties.FirstOrDefault(p => p.Name == "Name");
                 if (property != null)
                 {
-                    // In Edge, a control named "Reload" is treated as Back. In other browsers it
-                    // is treated as Refresh.
+                    // A control named "Reload" is treated as Refresh, in Edge as in the other
+                    // browsers.
                     if (property.Value == "Reload")
                     {
                         if (browserType == BelveNex.Plugins.Dissection.Shelob.BrowserType.Edge)
                         {
-                            target = BrowserInteractionTarget.GoBack;
+                            target = BrowserInteractionTarget.Refresh;
                         }
                         else
                         {

@@ -1079,18 +1079,18 @@ namespace BelveNex.Recorder.Core.ViewModels
             {
                 StepViewModelBase viewModel = null;
 
-                // Document targets get a document step, Tab and OutOfTab a tab step, and any
-                // target except Browser a general element step. A plain Browser target adds no
-                // step.
-                if (args.Target == BrowserInteractionTarget.Document)
+                // Page content gets a document step, a tab or its new-tab button a tab step, and
+                // any other recognised target (browser buttons, address bar) a browser step. An
+                // Undefined target adds no step.
+                if (args.Target == BrowserInteractionTarget.WebView)
                 {
                     viewModel = new WebDocumentViewModel(args, m_WebSelector, _pluginCoordinator, MessengerInstance, _exceptionManager, _helpManager);
                 }
-                else if (args.Target == BrowserInteractionTarget.Tab || args.Target == BrowserInteractionTarget.OutOfTab)
+                else if (args.Target == BrowserInteractionTarget.TabSelected || args.Target == BrowserInteractionTarget.NewTabSelected)
                 {
                     viewModel = new WebBrowserTabViewModel(args, m_WebSelector, _pluginCoordinator, MessengerInstance, _exceptionManager, _helpManager);
                 }
-                else if (args.Target != BrowserInteractionTarget.Browser)
+                else if (args.Target != BrowserInteractionTarget.Undefined)
                 {
                     viewModel = new WebBrowserViewModel(args, m_WebSelector, _pluginCoordinator, MessengerInstance, _exceptionManager, _helpManager);
                 }

@@ -35,7 +35,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             set
             {
                 m_SelectedAction = value;
-                RaisePropertyChanged(() => SelectedAction, true);
+                RaisePropertyChanged(nameof(SelectedAction), true);
             }
         }
 
@@ -45,7 +45,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             set 
             { 
                 m_Expression = value;
-                RaisePropertyChanged(() => Expression, true);
+                RaisePropertyChanged(nameof(Expression), true);
             }
         }
 
@@ -64,7 +64,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             return true;
         }
 
-        internal override IEnumerable<(AmlParam Param, IDataBinder Binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             List<(AmlParam Param, IDataBinder Binder)> tagCollection = GetStartingSessionTagCollection(isRuntimeAml).ToList();
 

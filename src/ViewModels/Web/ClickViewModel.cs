@@ -2,7 +2,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
 {
     using BelveNex.Plugins;
     using BelveNex.Plugins.Dissection;
-    using BelveNex.Plugins.Dissection.Binders;
+    using BrowserSelenium = BelveNex.Plugins.Dissection.Binders.BrowserSelenium;
     using BelveNex.Recorder.Core;
     using BelveNex.Recorder.Core.Constructs;
     using BelveNex.Recorder.Core.GUIContext;
@@ -111,7 +111,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
         /// Emits the session steps from the base first, then one click step, so the click always
         /// comes last in the returned list.
         /// </summary>
-        internal override IEnumerable<(AmlParam Parameter, IDataBinder Binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             var constructs = this.GetStartingSessionTagCollection(isRuntimeAml).ToList();
 

@@ -1,7 +1,7 @@
 namespace BelveNex.Recorder.Core.ViewModels.Web
 {
     using BelveNex.Plugins;
-    using BelveNex.Plugins.Dissection.Binders;
+    using BrowserSelenium = BelveNex.Plugins.Dissection.Binders.BrowserSelenium;
     using BelveNex.Recorder.Core.Constructs;
     using BelveNex.Recorder.Core.GUIContext;
     using BelveNex.Recorder.Core.Helpers;
@@ -39,7 +39,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
         /// <summary>
         /// Emits the session steps from the base first, then one close step at the end of the list.
         /// </summary>
-        internal override IEnumerable<(AmlParam Parameter, IDataBinder Binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             var constructs = this.GetStartingSessionTagCollection(isRuntimeAml).ToList();
 

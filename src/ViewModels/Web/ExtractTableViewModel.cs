@@ -1,7 +1,6 @@
 using BelveNex.Plugins;
 using BelveNex.Plugins.Dissection;
 using BelveNex.Plugins.Dissection.Binders.BrowserSelenium;
-using BelveNex.Plugins.System.Binders.Sessions;
 using BelveNex.Recorder.Core.GUIContext;
 using BelveNex.Recorder.Core.Helpers;
 using BelveNex.Resources.Recorder;
@@ -48,7 +47,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             set
             {
                 m_DatasetName = value;
-                RaisePropertyChanged(nameof(DatasetName), broadcast: true);
+                RaisePropertyChanged(nameof(DatasetName), true);
             }
         }
 
@@ -115,7 +114,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
         /// Builds the parameters required to perform action execution on a runtime sandbox amp.
         /// </summary>
         /// <returns>Required parameters to perform action execution on a runtime sandbox amp.</returns>
-        internal override IEnumerable<(AmlParam param, IDataBinder binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             // Starts from the session tags and appends this step's parameter and binder last, so
             // the extract step follows any session setup it depends on.

@@ -3,7 +3,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
     using BelveNex.Plugins;
     using BelveNex.Plugins.Core.Binders.Variable;
     using BelveNex.Plugins.Dissection;
-    using BelveNex.Plugins.Dissection.Binders;
+    using BrowserSelenium = BelveNex.Plugins.Dissection.Binders.BrowserSelenium;
     using BelveNex.Recorder.Core;
     using BelveNex.Recorder.Core.Constructs;
     using BelveNex.Recorder.Core.GUIContext;
@@ -165,7 +165,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             return !this.IsVariableNameInvalid && !this.IsDatasetNameInvalid;
         }
 
-        internal override IEnumerable<(AmlParam Parameter, IDataBinder Binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             var constructs = this.GetStartingSessionTagCollection(isRuntimeAml).ToList();
 

@@ -3,7 +3,6 @@ using System.Linq;
 using BelveNex.Plugins;
 using BelveNex.Plugins.Dissection;
 using BelveNex.Plugins.Dissection.Binders.BrowserSelenium;
-using BelveNex.Plugins.System.Binders.Sessions;
 using BelveNex.Recorder.Core.GUIContext;
 using BelveNex.Recorder.Core.Helpers;
 using BelveNex.Utilities.v11;
@@ -19,7 +18,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
         public NavigateBackViewModel(IWebSelector webSelector, IRecorderPluginCoordinator pluginCoordinator, IMessenger messenger, IHelpManager helpManager)
             : base(webSelector, pluginCoordinator, messenger, helpManager) { }
 
-        internal override IEnumerable<(AmlParam param, IDataBinder binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             var tags = GetStartingSessionTagCollection(isRuntimeAml).ToList();
 

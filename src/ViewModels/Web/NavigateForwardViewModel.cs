@@ -25,7 +25,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
         {
         }
 
-        internal override IEnumerable<(AmlParam Param, IDataBinder Binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             List<(AmlParam Param, IDataBinder Binder)> tagCollection = GetStartingSessionTagCollection(isRuntimeAml).ToList();
 

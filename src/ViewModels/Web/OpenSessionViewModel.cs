@@ -1,7 +1,7 @@
 namespace BelveNex.Recorder.Core.ViewModels.Web
 {
     using BelveNex.Plugins;
-    using BelveNex.Plugins.Dissection.Binders;
+    using BrowserSelenium = BelveNex.Plugins.Dissection.Binders.BrowserSelenium;
     using BelveNex.Plugins.Dissection.Shelob;
     using BelveNex.Recorder.Core.Constructs;
     using BelveNex.Recorder.Core.Extensions;
@@ -121,7 +121,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
         /// Returns only the open step; no base session steps are added, since this step starts the
         /// session.
         /// </summary>
-        internal override IEnumerable<(AmlParam Parameter, IDataBinder Binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             var info = this.PluginCoordinator.WebOpenSessionActivityInfo;
             var context = new ContextStub { Info = info };

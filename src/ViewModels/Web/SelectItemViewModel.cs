@@ -1,7 +1,6 @@
 using BelveNex.Plugins;
 using BelveNex.Plugins.Dissection;
 using BelveNex.Plugins.Dissection.Binders.BrowserSelenium;
-using BelveNex.Plugins.System.Binders.Sessions;
 using BelveNex.Recorder.Core.GUIContext;
 using BelveNex.Recorder.Core.Helpers;
 using BelveNex.Resources.Recorder;
@@ -46,7 +45,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             set
             {
                 m_SelectListItemSelectionMode = value;
-                RaisePropertyChanged(nameof(SelectListItemSelectionMode), broadcast: true);
+                RaisePropertyChanged(nameof(SelectListItemSelectionMode), true);
             }
         }
 
@@ -60,7 +59,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             set
             {
                 m_Text = value;
-                RaisePropertyChanged(nameof(Text), broadcast: true);
+                RaisePropertyChanged(nameof(Text), true);
             }
         }
 
@@ -88,7 +87,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             set
             {
                 m_SelectListItemWithTextSelectionMode = value;
-                RaisePropertyChanged(nameof(SelectListItemWithTextSelectionMode), broadcast: true);
+                RaisePropertyChanged(nameof(SelectListItemWithTextSelectionMode), true);
             }
         }
 
@@ -106,7 +105,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             set
             {
                 m_Index = value;
-                RaisePropertyChanged(nameof(Index), broadcast: true);
+                RaisePropertyChanged(nameof(Index), true);
             }
         }
 
@@ -164,7 +163,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
         /// Builds the parameters required to perform action execution on a runtime sandbox amp.
         /// </summary>
         /// <returns>Required parameters to perform action execution on a runtime sandbox amp.</returns>
-        internal override IEnumerable<(AmlParam param, IDataBinder binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             var tags = GetStartingSessionTagCollection(isRuntimeAml).ToList();
 

@@ -1,7 +1,6 @@
 using BelveNex.Plugins;
 using BelveNex.Plugins.Dissection;
 using BelveNex.Plugins.Dissection.Binders.BrowserSelenium;
-using BelveNex.Plugins.System.Binders.Sessions;
 using BelveNex.Recorder.Core.GUIContext;
 using BelveNex.Recorder.Core.Helpers;
 using BelveNex.Resources.Recorder;
@@ -36,7 +35,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             set
             {
                 _SetAllMatches = value;
-                RaisePropertyChanged(nameof(SetAllMatches), broadcast: true);
+                RaisePropertyChanged(nameof(SetAllMatches), true);
             }
         }
 
@@ -47,7 +46,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             set
             {
                 _DisguiseValue = value;
-                RaisePropertyChanged(nameof(DisguiseValue), broadcast: true);
+                RaisePropertyChanged(nameof(DisguiseValue), true);
             }
         }
 
@@ -58,7 +57,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             set
             {
                 _NewValue = value;
-                RaisePropertyChanged(nameof(NewValue), broadcast: true);
+                RaisePropertyChanged(nameof(NewValue), true);
 
                 // Any edit to NewValue clears DisguiseValue. That is why LoadStep sets NewValue
                 // first and only then sets DisguiseValue to true.
@@ -73,7 +72,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             set
             {
                 _AttributeType = value;
-                RaisePropertyChanged(nameof(AttributeType), broadcast: true);
+                RaisePropertyChanged(nameof(AttributeType), true);
             }
         }
 
@@ -84,7 +83,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             set
             {
                 _SpecificAttribute = value;
-                RaisePropertyChanged(nameof(SpecificAttribute), broadcast: true);
+                RaisePropertyChanged(nameof(SpecificAttribute), true);
             }
         }
 
@@ -98,7 +97,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             set
             {
                 m_DatasetName = value;
-                RaisePropertyChanged(nameof(DatasetName), broadcast: true);
+                RaisePropertyChanged(nameof(DatasetName), true);
             }
         }
         #endregion
@@ -117,7 +116,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
         /// Builds the parameters required to perform action execution on a runtime sandbox amp.
         /// </summary>
         /// <returns>Required parameters to perform action execution on a runtime sandbox amp.</returns>
-        internal override IEnumerable<(AmlParam param, IDataBinder binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             var tags = GetStartingSessionTagCollection(isRuntimeAml).ToList();
 

@@ -40,7 +40,7 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             set
             {
                 m_DestinationUrl = value;
-                RaisePropertyChanged(() => DestinationUrl, true);
+                RaisePropertyChanged(nameof(DestinationUrl), true);
             }
         }
 
@@ -50,15 +50,15 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             set
             {
                 m_IsDestinationUrlInvalid = value;
-                // Passes false for the GUI hint flag, unlike DestinationUrl, because this property
+                // Passes false for the dirty flag, unlike DestinationUrl, because this property
                 // only drives error display.
-                RaisePropertyChanged(() => IsDestinationUrlInvalid, propertyHasGUIHint: false);
+                RaisePropertyChanged(nameof(IsDestinationUrlInvalid), false);
             }
         }
 
         #endregion Properties
 
-        internal override IEnumerable<(AmlParam Param, IDataBinder Binder)> BuildInputTags(bool isRuntimeAml)
+        internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
         {
             List<(AmlParam Param, IDataBinder Binder)> tagCollection = GetStartingSessionTagCollection(isRuntimeAml).ToList();
 

@@ -37,11 +37,11 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             WebBrowserTabAction tabAction = WebBrowserTabAction.Switch;
             switch (args.Target)
             {
-                case BrowserInteractionTarget.WebTabNew:
+                case BrowserInteractionTarget.NewTabSelected:
                     tabAction = WebBrowserTabAction.Switch;
                     break;
 
-                case BrowserInteractionTarget.WebTabExisting:
+                case BrowserInteractionTarget.TabSelected:
                     tabAction = WebBrowserTabAction.Switch;
                     break;
 

@@ -152,19 +152,19 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
         {
             switch (args.Target)
             {
-                case BrowserInteractionTarget.CloseBrowser:
+                case BrowserInteractionTarget.CloseTab:
                     SelectedAction = WebBrowserInteractAction.Close;
                     break;
-                case BrowserInteractionTarget.Back:
+                case BrowserInteractionTarget.GoBack:
                     SelectedAction = WebBrowserInteractAction.Back;
                     break;
-                case BrowserInteractionTarget.Forward:
+                case BrowserInteractionTarget.GoForward:
                     SelectedAction = WebBrowserInteractAction.Forward;
                     break;
-                case BrowserInteractionTarget.Reload:
+                case BrowserInteractionTarget.Refresh:
                     SelectedAction = WebBrowserInteractAction.Reload;
                     break;
-                case BrowserInteractionTarget.SetUrl:
+                case BrowserInteractionTarget.Address:
                     SelectedAction = WebBrowserInteractAction.SetUrl;
                     break;
                 case BrowserInteractionTarget.NewTab:

@@ -114,19 +114,19 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
                 // A check mode with no matching case keeps the GetValue default.
                 switch (checkbinder.CheckActionMode)
                 {
-                    case CheckAction.Check:
+                    case CheckAction.CheckCheckbox:
                         action = WebDocumentInteractAction.Check;
                         break;
-                    case CheckAction.Uncheck:
+                    case CheckAction.UncheckCheckbox:
                         action = WebDocumentInteractAction.Uncheck;
                         break;
-                    case CheckAction.Toggle:
+                    case CheckAction.ToggleCheckState:
                         action = WebDocumentInteractAction.Toggle;
                         break;
-                    case CheckAction.CheckIf:
+                    case CheckAction.CheckIfCondition:
                         action = WebDocumentInteractAction.CheckIf;
                         break;
-                    case CheckAction.UncheckIf:
+                    case CheckAction.UncheckIfCondition:
                         action = WebDocumentInteractAction.UncheckIf;
                         break;
                 }

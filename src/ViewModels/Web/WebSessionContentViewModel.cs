@@ -4,8 +4,6 @@ using Constructs;
 using Extensions;
 using GUIContext;
 using Helpers;
-using Interpreter;
-using Interpreter.Extensions;
 using Plugins.Dissection.Binders.BrowserSelenium;
 using Plugins.Dissection.Shelob;
 using Plugins.Dissection.Shelob.Adapters.Selenium;

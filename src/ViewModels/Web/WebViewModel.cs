@@ -5,8 +5,6 @@ using Constructs;
 using GUIContext;
 using Helpers;
 using Helpers.UI;
-using Interpreter;
-using Interpreter.Extensions;
 using Plugins.Dissection.Shelob;
 using System;
 using Tasks;

@@ -53,7 +53,7 @@ public class NewTabViewModel : WebSessionContentViewModel
 	/// <summary>
 	/// The attach or open-session tags, if any, come first so they run before the new-tab step.
 	/// </summary>
-	internal override IEnumerable<(AmlParam Param, IDataBinder Binder)> BuildInputTags(bool isRuntimeAml)
+	internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
 	{
 		var results = GetStartingSessionTagCollection(isRuntimeAml).ToList();
 		var newTabActivityInfo = PluginCoordinator.WebNewTabActivityInfo;
@@ -135,7 +135,7 @@ public class NewTabViewModel : WebSessionContentViewModel
 		var isUrlInvalid = false;
 		if (string.IsNullOrWhiteSpace(WebTabUrl))
 		{
-			validationErrors.Add(Recorder.R.SpecifyUrl);
+			validationErrors.Add(Resources.Recorder.Recorder.R.SpecifyUrl);
 			isUrlInvalid = true;
 		}
 		// Assigned only on change to avoid needless change notifications.

@@ -110,7 +110,7 @@ public class WebTabViewModel : WebSessionContentViewModel
 		return (param, switchTabBinder);
 	}
 
-	internal override IEnumerable<(AmlParam Param, IDataBinder Binder)> BuildInputTags(bool isRuntimeAml)
+	internal override IEnumerable<(AmlParam amlParam, IDataBinder dataBinder)> BuildInputTags(bool isRuntimeAml)
 	{
 		var results = GetStartingSessionTagCollection(isRuntimeAml).ToList();
 		// Only Switch produces a tab step; any other action yields just the session tags.
@@ -174,7 +174,7 @@ public class WebTabViewModel : WebSessionContentViewModel
 		// further.
 		if (string.IsNullOrWhiteSpace(Value))
 		{
-			validationErrors.Add(Recorder.R.SpecifyValue);
+			validationErrors.Add(Resources.Recorder.Recorder.R.SpecifyValue);
 			isValueInvalid = true;
 		}
 		if (IsValueInvalid != isValueInvalid) IsValueInvalid = isValueInvalid;

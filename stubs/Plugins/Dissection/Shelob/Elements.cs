@@ -1,6 +1,8 @@
 // Stand-in for the BelveNex browser automation (Shelob) element model: a page element found in a
 // browser, its locator attributes and the browsers it knows. No browser runs here.
 using System.Collections.Generic;
+using System.Linq;
+using BelveNex.Plugins.Dissection.Shelob.Cores.Selenium.HtmlElements;
 
 namespace BelveNex.Plugins.Dissection.Shelob
 {
@@ -11,6 +13,35 @@ namespace BelveNex.Plugins.Dissection.Shelob
         Edge,
         InternetExplorer,
         UrlFile,
+    }
+
+    public static class BrowserTypeExtensions
+    {
+        /// <summary>
+        /// The browser's name as the user knows it.
+        /// </summary>
+        public static string GetLabel(this BrowserType browserType)
+        {
+            switch (browserType)
+            {
+                case BrowserType.Edge:
+                    return "Microsoft Edge";
+                case BrowserType.InternetExplorer:
+                    return "Internet Explorer";
+                case BrowserType.UrlFile:
+                    return "URL file";
+                default:
+                    return browserType.ToString();
+            }
+        }
+    }
+
+    /// <summary>
+    /// How the browser-side selection picks an element under the pointer.
+    /// </summary>
+    public enum SelectionMode
+    {
+        DescendantElement,
     }
 
     public class HtmlAttribute
@@ -38,10 +69,29 @@ namespace BelveNex.Plugins.Dissection.Shelob
             Path = path;
         }
 
+        /// <summary>
+        /// The element as found in the browser, in the frame at the path.
+        /// </summary>
+        public LocatedElement(HtmlElement element, string path)
+            : this(element.Tag, element.Attributes.ToDictionary(a => a.Name, a => a.Value), path)
+        {
+            Element = element;
+        }
+
         public string Tag { get; }
         public string Path { get; }
         public string Id => GetAttribute("id");
         public string Name => GetAttribute("name");
+
+        /// <summary>
+        /// The browser's own element, when it was found through one.
+        /// </summary>
+        public HtmlElement Element { get; }
+
+        /// <summary>
+        /// The 1-based position of the element among those its locator finds.
+        /// </summary>
+        public int MathcNo { get; set; }
 
         public string GetAttribute(string name) => m_Attributes.TryGetValue(name, out var value) ? value : null;
     }
