@@ -15,9 +15,8 @@ using BelveNex.Plugins.Dissection.Activities.Input;
 namespace BelveNex.Recorder.Core.Extensions
 {
     /// <summary>
-    /// Extension helpers for walking WPF visual and logical trees, scheduling delayed UI work and
-    /// converting tab search modes. All tree walks are depth-first and must run on the element's
-    /// dispatcher thread.
+    /// Extension helpers for walking WPF visual and logical trees and scheduling delayed UI work.
+    /// All tree walks are depth-first and must run on the element's dispatcher thread.
     /// </summary>
     public static class Extensions
     {
@@ -516,46 +515,6 @@ namespace BelveNex.Recorder.Core.Extensions
 
             // The running timer is kept alive by the dispatcher, so no reference needs to be held.
             timer.Start();
-        }
-
-
-        /// <summary>
-        /// Maps the activity's tab search mode onto the switch-tab enum; unlisted values fall back
-        /// to Title.
-        /// </summary>
-        public static SwitchTabByEnum Convert(this WebBrowserTabSearch source)
-        {
-            switch (source)
-            {
-                case WebBrowserTabSearch.Domain:
-                    return SwitchTabByEnum.Domain;
-                case WebBrowserTabSearch.Url:
-                    return SwitchTabByEnum.Url;
-                case WebBrowserTabSearch.Id:
-                    return SwitchTabByEnum.Id;
-                case WebBrowserTabSearch.Title:
-                default:
-                    return SwitchTabByEnum.Title;
-            }
-        }
-
-        /// <summary>
-        /// Inverse of the mapping above; unlisted values also fall back to Title.
-        /// </summary>
-        public static WebBrowserTabSearch Convert(this SwitchTabByEnum source)
-        {
-            switch (source)
-            {
-                case SwitchTabByEnum.Domain:
-                    return WebBrowserTabSearch.Domain;
-                case SwitchTabByEnum.Url:
-                    return WebBrowserTabSearch.Url;
-                case SwitchTabByEnum.Id:
-                    return WebBrowserTabSearch.Id;
-                case SwitchTabByEnum.Title:
-                default:
-                    return WebBrowserTabSearch.Title;
-            }
         }
     }
 }

@@ -95,22 +95,22 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
             switch (SelectedAction)
             {
                 case WebDocumentInteractAction.Check:
-                    binder.CheckActionMode = CheckAction.CheckCheckbox;
+                    binder.CheckActionMode = CheckAction.Check;
                     break;
                 case WebDocumentInteractAction.CheckIf:
-                    binder.CheckActionMode = CheckAction.CheckIfCondition;
+                    binder.CheckActionMode = CheckAction.CheckIf;
                     // Conditional text goes to CheckIfText or UncheckIfText to match the chosen
                     // mode; the other field is left untouched.
                     binder.CheckIfText = Expression;
                     break;
                 case WebDocumentInteractAction.Toggle:
-                    binder.CheckActionMode = CheckAction.ToggleCheckState;
+                    binder.CheckActionMode = CheckAction.Toggle;
                     break;
                 case WebDocumentInteractAction.Uncheck:
-                    binder.CheckActionMode = CheckAction.UncheckCheckbox;
+                    binder.CheckActionMode = CheckAction.Uncheck;
                     break;
                 case WebDocumentInteractAction.UncheckIf:
-                    binder.CheckActionMode = CheckAction.UncheckIfCondition;
+                    binder.CheckActionMode = CheckAction.UncheckIf;
                     binder.UncheckIfText = Expression;
                     break;
             }
@@ -151,20 +151,20 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
                     // BuildInputTags.
                     switch (b.CheckActionMode)
                     {
-                        case CheckAction.CheckCheckbox:
+                        case CheckAction.Check:
                             SelectedAction = WebDocumentInteractAction.Check;
                             break;
-                        case CheckAction.UncheckCheckbox:
+                        case CheckAction.Uncheck:
                             SelectedAction = WebDocumentInteractAction.Uncheck;
                             break;
-                        case CheckAction.ToggleCheckState:
+                        case CheckAction.Toggle:
                             SelectedAction = WebDocumentInteractAction.Toggle;
                             break;
-                        case CheckAction.CheckIfCondition:
+                        case CheckAction.CheckIf:
                             SelectedAction = WebDocumentInteractAction.CheckIf;
                             Expression = b.Expression;
                             break;
-                        case CheckAction.UncheckIfCondition:
+                        case CheckAction.UncheckIf:
                             SelectedAction = WebDocumentInteractAction.UncheckIf;
                             Expression = b.Expression;
                             break;

@@ -114,19 +114,19 @@ namespace BelveNex.Recorder.Core.ViewModels.Web
                 // A check mode with no matching case keeps the GetValue default.
                 switch (checkbinder.CheckActionMode)
                 {
-                    case CheckAction.CheckCheckbox:
+                    case CheckAction.Check:
                         action = WebDocumentInteractAction.Check;
                         break;
-                    case CheckAction.UncheckCheckbox:
+                    case CheckAction.Uncheck:
                         action = WebDocumentInteractAction.Uncheck;
                         break;
-                    case CheckAction.ToggleCheckState:
+                    case CheckAction.Toggle:
                         action = WebDocumentInteractAction.Toggle;
                         break;
-                    case CheckAction.CheckIfCondition:
+                    case CheckAction.CheckIf:
                         action = WebDocumentInteractAction.CheckIf;
                         break;
-                    case CheckAction.UncheckIfCondition:
+                    case CheckAction.UncheckIf:
                         action = WebDocumentInteractAction.UncheckIf;
                         break;
                 }

@@ -16,13 +16,16 @@ namespace BelveNex.Plugins.Dissection
         Right,
     }
 
+    /// <summary>
+    /// How a checkbox is set: on a control or on a page element.
+    /// </summary>
     public enum CheckAction
     {
-        CheckCheckbox,
-        UncheckCheckbox,
-        ToggleCheckState,
-        CheckIfCondition,
-        UncheckIfCondition,
+        Check,
+        Uncheck,
+        Toggle,
+        CheckIf,
+        UncheckIf,
     }
 
     /// <summary>

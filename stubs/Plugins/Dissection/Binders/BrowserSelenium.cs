@@ -6,13 +6,36 @@ using BelveNex.Plugins.Dissection.Shelob;
 namespace BelveNex.Plugins.Dissection.Binders.BrowserSelenium
 {
     /// <summary>
+    /// A binder of an activity in a recorder web session; the session name is saved as SESSION.
+    /// </summary>
+    public abstract class SessionBinder : GenericBinder
+    {
+        private const string SessionKey = "SESSION";
+
+        public string SessionName { get; set; }
+
+
+        public override void Load(AmlParam param, IGuiContext context)
+        {
+            base.Load(param, context);
+            SessionName = param.GetString(SessionKey);
+        }
+
+        public override void Save(AmlParam param, IGuiContext context)
+        {
+            base.Save(param, context);
+            param.Unset(SessionKey + "NAME");
+            param.Set(SessionKey, SessionName);
+        }
+    }
+
+    /// <summary>
     /// The locator of a page element, shared by the binders of activities on an element.
     /// </summary>
-    public class BrowserBinder : GenericBinder
+    public class BrowserBinder : SessionBinder
     {
         private const string AttributeCountKey = "ATTRIBUTES";
 
-        public string SessionName { get; set; }
         public string DomPath { get; set; }
         public bool IsFindByIdEnabled { get; set; }
         public string Id { get; set; }
@@ -60,17 +83,15 @@ namespace BelveNex.Plugins.Dissection.Binders.BrowserSelenium
         }
     }
 
-    public class AttachBinder : GenericBinder
+    public class AttachBinder : SessionBinder
     {
-        public string SessionName { get; set; }
         public BrowserType BrowserType { get; set; }
         public string WindowHandle { get; set; }
         public bool MatchByWindowHandle { get; set; }
     }
 
-    public class OpenBinder : GenericBinder
+    public class OpenBinder : SessionBinder
     {
-        public string SessionName { get; set; }
         public BrowserType BrowserType { get; set; }
         public string Url { get; set; }
 
@@ -80,9 +101,8 @@ namespace BelveNex.Plugins.Dissection.Binders.BrowserSelenium
         public bool FinishLoading { get; set; }
     }
 
-    public class CloseBinder : GenericBinder
+    public class CloseBinder : SessionBinder
     {
-        public string SessionName { get; set; }
     }
 
     public class GetBinder : BrowserBinder
@@ -117,14 +137,12 @@ namespace BelveNex.Plugins.Dissection.Binders.BrowserSelenium
         public string ActionParam { get; set; }
     }
 
-    public class BackBinder : GenericBinder
+    public class BackBinder : SessionBinder
     {
-        public string SessionName { get; set; }
     }
 
-    public class ForwardBinder : GenericBinder
+    public class ForwardBinder : SessionBinder
     {
-        public string SessionName { get; set; }
     }
 
     public class TriggerBinder : BrowserBinder
@@ -134,33 +152,28 @@ namespace BelveNex.Plugins.Dissection.Binders.BrowserSelenium
         public bool WaitForInput { get; set; }
     }
 
-    public class RefreshBinder : GenericBinder
+    public class RefreshBinder : SessionBinder
     {
-        public string SessionName { get; set; }
     }
 
-    public class GetUrlBinder : GenericBinder
+    public class GetUrlBinder : SessionBinder
     {
-        public string SessionName { get; set; }
         public string ResultVariable { get; set; }
     }
 
-    public class NavigateBinder : GenericBinder
+    public class NavigateBinder : SessionBinder
     {
-        public string SessionName { get; set; }
         public string Url { get; set; }
     }
 
-    public class NewTabBinder : GenericBinder
+    public class NewTabBinder : SessionBinder
     {
-        public string SessionName { get; set; }
         public string Url { get; set; }
         public bool FinishLoading { get; set; }
     }
 
-    public class SwitchTabBinder : GenericBinder
+    public class SwitchTabBinder : SessionBinder
     {
-        public string SessionName { get; set; }
         public SwitchTabByEnum SearchBy { get; set; }
         public string Value { get; set; }
     }
@@ -175,6 +188,6 @@ namespace BelveNex.Plugins.Dissection.Binders.BrowserSelenium
         /// The condition of the check mode: CheckIfText, or UncheckIfText when unchecking on a
         /// condition.
         /// </summary>
-        public string Expression => CheckActionMode == CheckAction.UncheckIfCondition ? UncheckIfText : CheckIfText;
+        public string Expression => CheckActionMode == CheckAction.UncheckIf ? UncheckIfText : CheckIfText;
     }
 }
