@@ -2,18 +2,6 @@
 namespace BelveNex.Plugins.Dissection.Binders.Interactivity
 {
     /// <summary>
-    /// How a check step sets the checkbox.
-    /// </summary>
-    public enum CheckAction
-    {
-        Check,
-        CheckIf,
-        Toggle,
-        Uncheck,
-        UncheckIf,
-    }
-
-    /// <summary>
     /// How a select step selects the control: always, only when the expression holds, or as the
     /// item chosen from a menu or combobox.
     /// </summary>
