@@ -1,9 +1,7 @@
 using BelveNex.Plugins;
 using BelveNex.Recorder.Core.Helpers.UI;
 using BelveNex.Recorder.Core.ViewModels;
-using BelveNex.Recorder.Core.ViewModels.Browser;
 using BelveNex.Recorder.Core.ViewModels.Comment;
-using BelveNex.Recorder.Core.ViewModels.Create;
 using BelveNex.Recorder.Core.ViewModels.ControlInteract;
 using BelveNex.Recorder.Core.ViewModels.Image;
 using BelveNex.Recorder.Core.ViewModels.Keyboard;

@@ -18,6 +18,7 @@ namespace BelveNex.Recorder.Core.ViewModels
             // SimpleIoc keeps one instance per registration, so every Workspace read returns the
             // same view model.
             SimpleIoc.Default.Register<WorkspaceViewModel>();
+            SimpleIoc.Default.Register<IMessenger>(() => Messenger.Default);
             SimpleIoc.Default.Register<IDialogService, DialogService>();
             SimpleIoc.Default.Register<IAmlService, AmlService>();
             SimpleIoc.Default.Register<System.IO.Abstractions.IFileSystem, System.IO.Abstractions.FileSystem>();
@@ -25,7 +26,7 @@ namespace BelveNex.Recorder.Core.ViewModels
             SimpleIoc.Default.Register<IExecutionManager, ExecutionManager>();
             SimpleIoc.Default.Register<IRecorderPluginCoordinator, RecorderPluginCoordinator>();
             SimpleIoc.Default.Register<IHelpManager, HelpService>();
-            SimpleIoc.Default.Register<IInfoManager, InfoManager>();
+            SimpleIoc.Default.Register<IInfoManager, Helpers.InfoManager>();
             SimpleIoc.Default.Register<IControlSelector, ControlSelector>();
             SimpleIoc.Default.Register<IPositionSelector, PositionSelector>();
             SimpleIoc.Default.Register<IWebSelector, WebSelector>();

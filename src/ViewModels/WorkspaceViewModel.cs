@@ -1,26 +1,21 @@
 using BelveNex.Accessibility.UI;
-using BelveNex.ExpressionBuilder.Models;
 using BelveNex.Plugins;
 using BelveNex.Plugins.Dissection;
 using BelveNex.Plugins.Dissection.Shelob;
-using BelveNex.Plugins.UI.Elements;
 using BelveNex.Recorder.Core.Constructs;
 using BelveNex.Recorder.Core.Execution;
 using BelveNex.Recorder.Core.Helpers;
 using BelveNex.Recorder.Core.Helpers.UI;
 using BelveNex.Recorder.Core.Messages;
 using BelveNex.Recorder.Core.ViewModels.Base;
-using BelveNex.Recorder.Core.ViewModels.Control;
 using BelveNex.Recorder.Core.ViewModels.ControlInteract;
 using BelveNex.Recorder.Core.ViewModels.Keyboard;
 using BelveNex.Recorder.Core.ViewModels.Position;
 using BelveNex.Recorder.Core.ViewModels.Run;
-using BelveNex.Recorder.Core.ViewModels.Variables;
 using BelveNex.Recorder.Core.ViewModels.Wait;
 using BelveNex.Recorder.Core.ViewModels.Web;
 using BelveNex.Resources.Recorder;
 using BelveNex.Utilities.v11;
-using BelveNex.Utilities.v11.Dialogs;
 using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using System;
@@ -31,13 +26,8 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Input;
 using BelveNex.Licensing;
-using BelveNex.Recorder.Core.Wsl.Models;
 
-using IApplicationElement = BelveNex.Accessibility.IApplicationElement;
-using ControlElement = BelveNex.Accessibility.UI.IControlElement;
-using ControlPosition = BelveNex.Accessibility.UI.IPositionElement;
 using BrowserInteractionTarget = BelveNex.Accessibility.BrowserInteractionTarget;
-using BelveNex.Recorder.Core.ViewModels.Plugin;
 using BelveNex.Constructs.v11.Licensing;
 
 namespace BelveNex.Recorder.Core.ViewModels
@@ -762,7 +752,7 @@ namespace BelveNex.Recorder.Core.ViewModels
             {
                 // The plugin runtime is reset before saving; the steps are then saved, the signal
                 // is sent to the task editor and the recorder closes only if the save succeeded.
-                _pluginCoordinator.ResetRuntime();
+                _pluginCoordinator.ResetRuntime(false);
                 // RecorderConstruct.FileName is read without a null check, so this path expects a
                 // RecorderConstruct to be set.
                 if (m_AmlService.SaveSteps(Steps, RecorderConstruct.FileName, RecorderConstruct?.RecordID))
@@ -927,7 +917,7 @@ namespace BelveNex.Recorder.Core.ViewModels
         {
             try
             {
-                HelpManager.OpenTopic(HelpTopics.RecorderWorkspace);
+                _helpManager.OpenTopic(HelpTopics.RecorderWorkspace);
             }
             catch (Exception e)
             {

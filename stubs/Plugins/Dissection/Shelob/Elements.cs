@@ -9,6 +9,7 @@ namespace BelveNex.Plugins.Dissection.Shelob
     public enum BrowserType
     {
         Chrome,
+        ChromeNet,
         Firefox,
         Edge,
         InternetExplorer,
