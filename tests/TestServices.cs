@@ -1,6 +1,10 @@
 using BelveNex.Recorder.Core.Helpers;
 using CommonServiceLocator;
 using GalaSoft.MvvmLight.Ioc;
+using Xunit;
+
+// The program's services live in the shared SimpleIoc.Default, as ViewModelLocator registers them.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace BelveNex.Recorder.Core.Tests
 {
