@@ -50,11 +50,11 @@ namespace BelveNex.Recorder.Core.Views.Dialogs
                 new FrameworkPropertyMetadata(BrowserType.ChromeNet));
 
         private static readonly DependencyProperty BrowserListProperty =
-            DependencyProperty.Register("BrowserListProperty", typeof(object), typeof(OpenWebSessionView),
+            DependencyProperty.Register("BrowserList", typeof(object), typeof(OpenWebSessionView),
                 new FrameworkPropertyMetadata(null));
 
         private static readonly DependencyProperty UrlProperty =
-            DependencyProperty.Register("UrlProperty", typeof(string), typeof(OpenWebSessionView),
+            DependencyProperty.Register("Url", typeof(string), typeof(OpenWebSessionView),
                 new FrameworkPropertyMetadata(null));
 
         private static readonly DependencyProperty UrlPropertyErrorsProperty =
