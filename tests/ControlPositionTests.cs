@@ -135,7 +135,7 @@ namespace BelveNex.Recorder.Core.Tests
         {
             return markup.Split('\n', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
                 .Select(AmPluginComponent.CreateParam)
-                .Select(p => p.Name + " " + string.Join(" ", p.Attributes.Where(a => a.Value != "").OrderBy(a => a.Key).Select(a => a.Key + "=" + a.Value)))
+                .Select(p => p.Name + " " + string.Join(" ", System.Xml.Linq.XElement.Parse(p.Markup).Attributes().Where(a => a.Value != "").OrderBy(a => a.Name.LocalName).Select(a => a.Name.LocalName + "=" + a.Value)))
                 .ToList();
         }
 

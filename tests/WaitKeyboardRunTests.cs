@@ -88,7 +88,7 @@ namespace BelveNex.Recorder.Core.Tests
             loadedDuration.Measure = DelayUnitMeasure.Minutes;
             var saved = AmPluginComponent.CreateParam(loaded.AMLMarkup.Trim());
             Assert.Equal("Minutes", saved.GetString("DELAYMEASURE"));
-            Assert.Equal(1, saved.Attributes.Count(a => a.Key.Contains("MEASURE")));
+            Assert.Equal(1, System.Xml.Linq.XElement.Parse(saved.Markup).Attributes().Count(a => a.Name.LocalName.Contains("MEASURE")));
             Assert.Equal(("v7", "False"), (saved.GetString("AM_VERSIONID"), saved.GetString("AM_ENABLED")));
         }
 

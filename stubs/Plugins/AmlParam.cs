@@ -26,8 +26,6 @@ namespace BelveNex.Plugins
         /// </summary>
         public ActivityInfo Activity { get; set; }
 
-        public IEnumerable<KeyValuePair<string, string>> Attributes => m_Attributes;
-
         public bool Has(string key) => m_Attributes.Any(a => a.Key == key);
 
         public void Set(string key, string value)

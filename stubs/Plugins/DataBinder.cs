@@ -11,8 +11,6 @@ namespace BelveNex.Plugins
     public interface IGuiContext
     {
         ActivityInfo Info { get; set; }
-        string Encrypt(string decrypted);
-        string Decrypt(string encrypted);
     }
 
     public interface IDataBinder
