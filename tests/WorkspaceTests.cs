@@ -145,26 +145,25 @@ namespace BelveNex.Recorder.Core.Tests
         }
 
         [Fact]
-        public void AllStepsOrOneRunWithTheirStatusAndAFailingStepStopsTheRun()
+        public void AllStepsOrOneRunAndAreRefusedForWantOfALicenceOnTheirFirstStep()
         {
-            File.WriteAllText(Path.Combine(m_Folder, "task.aml"), "<AMREGION RECORDINGID=\"r\" />\n<AMUNKNOWN />\n<AMENDREGION RECORDINGID=\"r\" />");
             var workspace = Start();
+            workspace.LoadExecutionLicense(null);
             workspace.AddWaitCommand.Execute(null);
             workspace.AddWaitCommand.Execute(null);
             var steps = new List<(ExecutionState status, int index)>();
             Get<IMessenger>().Register<StepRuntimeStatusMessage>(steps, m => steps.Add((m.Status, m.StepIndex)));
 
-            RunAndWait(workspace, workspace.Steps[2]);
-            Assert.Equal(new[] { (ExecutionState.Run, 2), (ExecutionState.Success, 2) }, steps);
-            Assert.Equal((ExecutionState.Success, R.WorkspaceSuccessMessage), (workspace.RunningState, workspace.StatusBarMessage));
+            RunAndWait(workspace, workspace.Steps[1]);
+            Assert.Equal(new[] { (ExecutionState.Run, 1), (ExecutionState.Error, 1) }, steps);
             Assert.True(Get<IRecorderPluginCoordinator>().IsSingleStepRun);
 
             steps.Clear();
             RunAndWait(workspace, null);
             Assert.Equal(new[] { (ExecutionState.Run, 0), (ExecutionState.Error, 0) }, steps);
             Assert.Equal(ExecutionState.Error, workspace.RunningState);
-            Assert.True(workspace.Steps[0].IsErrorState);
-            Assert.StartsWith(string.Format(R.WorkspaceErrorMessageFormat, 1, "No plugin"), workspace.StatusBarMessage);
+            Assert.Equal((true, false), (workspace.Steps[0].IsErrorState, workspace.Steps[1].IsErrorState));
+            Assert.StartsWith(string.Format(R.WorkspaceErrorMessageFormat, 1, "The run is not licensed"), workspace.StatusBarMessage);
         }
 
         [Fact]
@@ -172,19 +171,17 @@ namespace BelveNex.Recorder.Core.Tests
         {
             var workspace = Start();
             workspace.AddWaitCommand.Execute(null);
-            workspace.AddWaitCommand.Execute(null);
             var ran = new List<int>();
-            Get<IMessenger>().Register<StepRuntimeStatusMessage>(ran, m =>
+            Get<IMessenger>().Register<ExecutionStatusMessage>(ran, m =>
             {
-                if (m.Status != ExecutionState.Run)
-                    return;
-                ran.Add(m.StepIndex);
-                workspace.StopRunCommand.Execute(null);
+                if (m.Status == ExecutionState.Run)
+                    workspace.StopRunCommand.Execute(null);
             });
+            Get<IMessenger>().Register<StepRuntimeStatusMessage>(ran, m => ran.Add(m.StepIndex));
 
             RunAndWait(workspace, null);
 
-            Assert.Equal(new[] { 0 }, ran);
+            Assert.Empty(ran);
             Assert.Equal((ExecutionState.Stop, R.WorkspaceStopMessage), (workspace.RunningState, workspace.StatusBarMessage));
         }
 
@@ -256,7 +253,8 @@ namespace BelveNex.Recorder.Core.Tests
             workspace.Steps.Add(new PositionViewModel(10, 20, null, 0, 0, Get<IRecorderPluginCoordinator>(), Get<IMessenger>(), Get<IExceptionManager>(), Get<IHelpManager>()));
             m_Dialogs.SessionAnswer = (false, "Shop", BrowserType.Chrome, "https://shop.example");
             workspace.OpenWebSessionCommand.Execute(null);
-            WaitFor(() => workspace.RunningState == ExecutionState.Success);
+            WaitFor(() => workspace.RunningState == ExecutionState.Error);
+            Assert.True(workspace.Steps[5].IsErrorState);
             workspace.StopAndSaveCommand.Execute(null);
             var recordingId = workspace.RecorderConstruct.RecordID;
 
