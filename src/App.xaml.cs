@@ -36,7 +36,7 @@ namespace BelveNex.Recorder.Core
             workspace.LoadFileData();
 
             var messenger = ServiceLocator.Current.GetInstance<IMessenger>();
-            MainWindow = new Window { Content = view, SizeToContent = SizeToContent.WidthAndHeight, Title = BelveNex.Resources.Recorder.Recorder.R.RecorderCaption };
+            MainWindow = new Window { Content = view, SizeToContent = SizeToContent.Width, Height = 600, Title = BelveNex.Resources.Recorder.Recorder.R.RecorderCaption };
             MainWindow.KeyDown += (sender, args) => messenger.Send(new KeyDownMessage { KeyArgs = args });
             MainWindow.Closing += MainWindow_Closing;
             messenger.Register<CloseMessage>(this, msg =>

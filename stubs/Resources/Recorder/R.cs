@@ -41,8 +41,8 @@ namespace BelveNex.Resources.Recorder.Recorder
         public static string UnableToSave => "The recording cannot be saved while steps have errors.";
         public static string WebBrowserTabControlName => "browser tab";
         public static string WebDocumentControlName => "web page element";
-        public static string WelcomeMessage15 => "Show this at start";
-        public static string WelcomeMessage6 => "Do not show this again";
+        public static string WelcomeMessage15 => "Skip this";
+        public static string WelcomeMessage6 => "Don't show this again";
         public static string WorkspaceControl => "control";
         public static string WorkspaceErrorMessageFormat => "Step {0} failed: {1}";
         public static string WorkspaceFixErrorMessage => "Fix the {0} step(s) with errors.";
