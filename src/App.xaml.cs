@@ -55,7 +55,8 @@ namespace BelveNex.Recorder.Core
 
         /// <summary>
         /// Closing asks the workspace to save first, unless the workspace itself asked to close
-        /// after saving; the workspace can cancel the close.
+        /// after saving; the workspace can cancel the close, and a close that goes ahead signals
+        /// the task builder.
         /// </summary>
         private void MainWindow_Closing(object sender, CancelEventArgs e)
         {
@@ -65,6 +66,8 @@ namespace BelveNex.Recorder.Core
             var message = new SaveFileMessage { ShowCloseConfirmation = true };
             ServiceLocator.Current.GetInstance<IMessenger>().Send(message);
             e.Cancel = message.Cancel;
+            if (!e.Cancel)
+                ServiceLocator.Current.GetInstance<IMessenger>().Send(new SendAMTBSignalMessage());
         }
 
         private static string PreferencesFile

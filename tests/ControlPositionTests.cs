@@ -79,7 +79,7 @@ namespace BelveNex.Recorder.Core.Tests
         /// </summary>
         private sealed class AnyNode : Node, IShowable, ISelectableContainer, IListView, ITreeView, IEditableText, IReadOnlyText, ISelectable, ICheckable
         {
-            public AnyNode() : base(("Class", "Custom"), ("Name", "Orders"), ("Value", "current text")) { }
+            public AnyNode() : base(("Class", "Custom"), ("Name", "50% off"), ("Value", "current text")) { }
             public string Text => "Orders";
         }
 
@@ -232,7 +232,7 @@ namespace BelveNex.Recorder.Core.Tests
             Assert.Equal(elements, Steps(markup).Select(s => s.Split(' ')[0]));
             var control = Array.FindIndex(elements, e => e.StartsWith("AMOBJECT"));
             Assert.Equal("Orders - 100%% done", Attribute(markup, control, "WINDOWTITLE"));
-            Assert.Equal("+Class=Custom;+Name=Orders;-Value=", Attribute(markup, control, "OBJECTPROPERTIES"));
+            Assert.Equal("+Class=Custom;+Name=50%% off;-Value=", Attribute(markup, control, "OBJECTPROPERTIES"));
 
             var reloaded = (ControlInteractViewModel)Reload(markup);
 

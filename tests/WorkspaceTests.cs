@@ -55,8 +55,13 @@ namespace BelveNex.Recorder.Core.Tests
             public new void InValidateCommandQueryOnUIThread() { }
         }
 
-        private sealed class Control : INode, IWindow
+        private class Control : INode, IWindow
         {
+            public Control(string name = "OK")
+            {
+                Properties = new[] { new AccessibleProperty("Class", "Button", true), new AccessibleProperty("Name", name, true) };
+            }
+
             public IWindow Window => this;
             public IntPtr Handle => new IntPtr(7);
             public string Title => "Orders";
@@ -65,9 +70,14 @@ namespace BelveNex.Recorder.Core.Tests
             public void Dispose() { }
             public INode Parent => null;
             public BoundingRect BoundingRectangle => null;
-            public IEnumerable<AccessibleProperty> Properties { get; } = new[] { new AccessibleProperty("Class", "Button", true), new AccessibleProperty("Name", "OK", true) };
+            public IEnumerable<AccessibleProperty> Properties { get; }
             public IEnumerable<AccessibleProperty> BrowserProperties => Enumerable.Empty<AccessibleProperty>();
             public IEnumerable<INode> Children => Enumerable.Empty<INode>();
+        }
+
+        private sealed class TextControl : Control, IReadOnlyText
+        {
+            public string Text => "OK";
         }
 
         public void Dispose()
@@ -138,10 +148,11 @@ namespace BelveNex.Recorder.Core.Tests
             workspace.SelectedStep = workspace.Steps[1];
             Assert.Equal((0, ExecutionState.Idle, R.WorkspaceStepInfoMessage), (workspace.ErrorCount, workspace.RunningState, workspace.StatusBarMessage));
 
-            // No step is deleted while a run is in progress.
+            // No step is deleted or run on its own while a run is in progress.
             workspace.RunningState = ExecutionState.Run;
             Get<IMessenger>().Send(new DeleteStepMessage { Step = workspace.Steps[0] });
             Assert.Equal(2, workspace.Steps.Count);
+            Assert.False(workspace.StartRunCommand.CanExecute(workspace.Steps[0]));
         }
 
         [Fact]
@@ -226,6 +237,22 @@ namespace BelveNex.Recorder.Core.Tests
         }
 
         [Fact]
+        public void ClosingWithSaveWritesANewVariableWithItsCreateStep()
+        {
+            var workspace = Start();
+            var step = new ControlInteractViewModel(new TextControl(), null, Get<IRecorderPluginCoordinator>(), Get<IMessenger>(), Get<IExceptionManager>(), Get<IHelpManager>());
+            workspace.Steps.Add(step);
+            step.SelectedAction = ControlInteractAction.GetText;
+            step.ContentContext.VariableName = "orderName";
+            m_Dialogs.CloseAnswer = (true, false);
+
+            Get<IMessenger>().Send(new SaveFileMessage { ShowCloseConfirmation = true });
+
+            var saved = File.ReadAllLines(workspace.RecorderConstruct.FileName).Where(l => l.Length > 0).Select(l => l.Split(' ')[0]);
+            Assert.Equal(new[] { "<AMREGION", "<AMVARIABLE", "<AMOBJECTGETTEXT", "<AMENDREGION" }, saved);
+        }
+
+        [Fact]
         public void ClosingWithAnInvalidStepIsCancelledAndNothingIsSaved()
         {
             var workspace = Start();
@@ -249,7 +276,7 @@ namespace BelveNex.Recorder.Core.Tests
             ((KeyboardInputViewModel)workspace.Steps[1].ContentContext).Keystrokes = "hello";
             workspace.RunApplicationCommand.Execute(null);
             ((RunApplicationViewModel)workspace.Steps[2].ContentContext).CommandLine = "notepad.exe";
-            workspace.Steps.Add(new ControlInteractViewModel(new Control(), null, Get<IRecorderPluginCoordinator>(), Get<IMessenger>(), Get<IExceptionManager>(), Get<IHelpManager>()));
+            workspace.Steps.Add(new ControlInteractViewModel(new Control("50% off"), null, Get<IRecorderPluginCoordinator>(), Get<IMessenger>(), Get<IExceptionManager>(), Get<IHelpManager>()));
             workspace.Steps.Add(new PositionViewModel(10, 20, null, 0, 0, Get<IRecorderPluginCoordinator>(), Get<IMessenger>(), Get<IExceptionManager>(), Get<IHelpManager>()));
             m_Dialogs.SessionAnswer = (false, "Shop", BrowserType.Chrome, "https://shop.example");
             workspace.OpenWebSessionCommand.Execute(null);
@@ -275,7 +302,8 @@ namespace BelveNex.Recorder.Core.Tests
             Assert.Equal("Shop", ((WebSessionContentViewModel)reopened.Steps[5].ContentContext).WebSessionName);
 
             reopened.StopAndSaveCommand.Execute(null);
-            // Saved again the same, but for the region's time-stamped name and empty filters.
+            // Saved again the same, but for the region's time-stamped name and empty filters: the
+            // control's "%" is escaped once.
             string Canon(string line) => System.Text.RegularExpressions.Regex.Replace(line, " [A-Z_]+=\"\"", "");
             Assert.Equal(lines.Skip(1).Select(Canon), File.ReadAllLines(file).Where(l => l.Length > 0).Skip(1).Select(Canon));
         }

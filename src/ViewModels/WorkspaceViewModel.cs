@@ -151,6 +151,8 @@ namespace BelveNex.Recorder.Core.ViewModels
                             return;
                         }
 
+                        // The plugin runtime is reset before saving, as Stop & Save does.
+                        _pluginCoordinator.ResetRuntime(false);
                         // The close is cancelled when the save fails, and a cancel already chosen
                         // in the dialog is kept even if the save succeeds.
                         msg.Cancel = !m_AmlService.SaveSteps(Steps, RecorderConstruct?.FileName, RecorderConstruct?.RecordID) || msg.Cancel;
@@ -193,8 +195,8 @@ namespace BelveNex.Recorder.Core.ViewModels
                     {
                         if (SelectedStep != null)
                         {
-                            // Execute is called directly, so the command's CanExecute is not
-                            // consulted on this key path.
+                            // Execute consults the command's CanExecute, so no step is started
+                            // while a run is in progress.
                             StartRunCommand.Execute(SelectedStep);
                         }
                     }
@@ -797,7 +799,7 @@ namespace BelveNex.Recorder.Core.ViewModels
             else
             {
                 //Disabled when the selected state is invalid.
-                canExecute = !IsSelectedStepInvalid;
+                canExecute = canExecute && !IsSelectedStepInvalid;
             }
 
             return canExecute;

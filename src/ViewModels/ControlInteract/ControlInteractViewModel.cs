@@ -170,12 +170,13 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
             this.ControlAccessibleProperties = new List<AccessibleProperty>();
             // Properties are taken only when the step has them; otherwise the list stays empty and
             // IsControlPropertiesValid returns false.
+            // Values are read back plain, since each save doubles "%" again.
             if (aml.Has("OBJECTPROPERTIES"))
             {
                 var properties = DissectionBinder.ConvertStringToPropertyBindings(aml.GetString("OBJECTPROPERTIES"));
                 foreach (var prop in properties)
                 {
-                    this.ControlAccessibleProperties.Add(new AccessibleProperty(prop.Name, prop.Value, prop.IsEnabled));
+                    this.ControlAccessibleProperties.Add(new AccessibleProperty(prop.Name, prop.Value?.Replace("%%", "%"), prop.IsEnabled));
                 }
             }
             // These are read as saved, without doubling any "%" again, since they were escaped

@@ -277,7 +277,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                     ControlProperties.Clear();
                     foreach (var attr in getItemsBinder.ObjectProperties)
                     {
-                        ControlProperties.Add(new AccessibleProperty(attr.Name, attr.Value, attr.IsEnabled));
+                        ControlProperties.Add(new AccessibleProperty(attr.Name, attr.Value?.Replace("%%", "%"), attr.IsEnabled));
                     }
                 }
             }

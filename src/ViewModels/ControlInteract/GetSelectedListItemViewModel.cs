@@ -323,7 +323,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                     ControlProperties.Clear();
                     foreach (var item in getSelectedListBinder.ObjectProperties)
                     {
-                        ControlProperties.Add(new AccessibleProperty(item.Name, item.Value, item.IsEnabled));
+                        ControlProperties.Add(new AccessibleProperty(item.Name, item.Value?.Replace("%%", "%"), item.IsEnabled));
                     }
                     // Setting the mode here may reset StoreVariableType while the names are empty.
                     // The check below runs afterwards and overrides it with what was saved.

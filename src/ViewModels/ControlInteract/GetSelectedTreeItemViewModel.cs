@@ -212,7 +212,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                     ControlProperties.Clear();
                     foreach (var property in castedBinder.ObjectProperties)
                     {
-                        ControlProperties.Add(new AccessibleProperty(property.Name, property.Value, property.IsEnabled));
+                        ControlProperties.Add(new AccessibleProperty(property.Name, property.Value?.Replace("%%", "%"), property.IsEnabled));
                     }
 
                     // A non-empty ResultDataset chooses dataset mode. Otherwise the step falls

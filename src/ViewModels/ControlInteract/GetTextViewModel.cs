@@ -196,7 +196,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                     ControlProperties.Clear();
                     foreach (var item in getTextBinder.ObjectProperties)
                     {
-                        ControlProperties.Add(new AccessibleProperty(item.Name, item.Value, item.IsEnabled));
+                        ControlProperties.Add(new AccessibleProperty(item.Name, item.Value?.Replace("%%", "%"), item.IsEnabled));
                     }
                 }
             }

@@ -174,9 +174,9 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                     this.ControlProperties.Clear();
                     foreach (ObjectPropertyBinding property in castBinder.ObjectProperties)
                     {
-                        // Values come back as they were saved, so doubled percent signs are not
-                        // reduced again here.
-                        this.ControlProperties.Add(new AccessibleProperty(property.Name, property.Value, property.IsEnabled));
+                        // Saved values have each percent sign doubled; they are read back as plain
+                        // values, so a later save doubles them only once.
+                        this.ControlProperties.Add(new AccessibleProperty(property.Name, property.Value?.Replace("%%", "%"), property.IsEnabled));
                     }
                 }
                 // With only one original step there was no click, so the selection is set to None

@@ -270,7 +270,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                     ControlProperties.Clear();
                     foreach (var property in castedBinder.ObjectProperties)
                     {
-                        ControlProperties.Add(new AccessibleProperty(property.Name, property.Value, property.IsEnabled));
+                        ControlProperties.Add(new AccessibleProperty(property.Name, property.Value?.Replace("%%", "%"), property.IsEnabled));
                     }
 
                     // A stored mode that matches none of these branches leaves the selection mode

@@ -260,7 +260,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                     ControlProperties.Clear();
                     foreach (var oProperty in controlStep.ObjectProperties)
                     {
-                        ControlProperties.Add(new AccessibleProperty(oProperty.Name, oProperty.Value, oProperty.IsEnabled));
+                        ControlProperties.Add(new AccessibleProperty(oProperty.Name, oProperty.Value?.Replace("%%", "%"), oProperty.IsEnabled));
                     }
 
                     // The saved step was made from a chosen entry; without the live control it is

@@ -139,7 +139,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                     ControlProperties.Clear();
                     foreach (var oProperty in controlStep.ObjectProperties)
                     {
-                        ControlProperties.Add(new AccessibleProperty(oProperty.Name, oProperty.Value, oProperty.IsEnabled));
+                        ControlProperties.Add(new AccessibleProperty(oProperty.Name, oProperty.Value?.Replace("%%", "%"), oProperty.IsEnabled));
                     }
 
                     // Select types other than Select and SelectIf leave SelectedAction at its

@@ -148,7 +148,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                     ControlProperties.Clear();
                     foreach (var oProperty in controlStep.ObjectProperties)
                     {
-                        ControlProperties.Add(new AccessibleProperty(oProperty.Name, oProperty.Value, oProperty.IsEnabled));
+                        ControlProperties.Add(new AccessibleProperty(oProperty.Name, oProperty.Value?.Replace("%%", "%"), oProperty.IsEnabled));
                     }
 
                     // Unrecognised check types leave SelectedAction unchanged.

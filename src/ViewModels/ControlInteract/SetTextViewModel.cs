@@ -112,7 +112,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
                     this.ControlProperties.Clear();
                     foreach (ObjectPropertyBinding prop in binder.ObjectProperties)
                     {
-                        ControlProperties.Add(new Accessibility.AccessibleProperty(prop.Name, prop.Value, prop.IsEnabled));   
+                        ControlProperties.Add(new Accessibility.AccessibleProperty(prop.Name, prop.Value?.Replace("%%", "%"), prop.IsEnabled));   
                     }
                 }
             }
