@@ -95,22 +95,20 @@ namespace BelveNex.Recorder.Core.Tests
         [Fact]
         public void WaitForWindowNeedsATitleAndLoadsItBack()
         {
-            // WaitViewModel builds this editor for the Window action and then calls InitDropdown, which takes
-            // the first open window; here no window is open, so the editor is driven as built.
-            var window = new WaitWindowViewModel(m_Coordinator, m_Messenger, m_Help);
-            Assert.False(window.Validate());
+            var wait = new WaitViewModel(m_Coordinator, m_Messenger, m_Failures, m_Help) { SelectedAction = WaitAction.Window };
+            var window = Assert.IsType<WaitWindowViewModel>(wait.ContentContext);
+            Assert.False(wait.Validate());
             Assert.Equal(new[] { R.SpecifyWindow }, window.ValidationErrors);
 
             window.WindowTitle = "Invoice 100% - Editor";
-            Assert.True(window.Validate());
-            var markup = window.GetAMLMarkup(new RecorderStepConstruct(), false).Trim();
-            var param = AmPluginComponent.CreateParam(markup);
+            Assert.True(wait.Validate());
+            var param = AmPluginComponent.CreateParam(wait.AMLMarkup.Trim());
             Assert.Contains(m_Coordinator.GetActivityInfo(param), m_Coordinator.WaitList);
             Assert.True(param.GetBoolean("ISFILTEREDBYWINDOWTITLE"));
 
-            var loaded = new WaitWindowViewModel(m_Coordinator, m_Messenger, m_Help);
-            loaded.ImportTaskSteps(new List<ExecutableStep> { new ExecutableStep { Aml = markup } }, m_Coordinator);
-            Assert.Equal("Invoice 100% - Editor", loaded.WindowTitle);
+            var loaded = (WaitViewModel)SaveAndReload(wait);
+            Assert.Equal(WaitAction.Window, loaded.SelectedAction);
+            Assert.Equal("Invoice 100% - Editor", ((WaitWindowViewModel)loaded.ContentContext).WindowTitle);
         }
 
         [Fact]

@@ -95,13 +95,13 @@ namespace BelveNex.Recorder.Core.ViewModels.Wait
         }
 
         /// <summary>
-        /// Preselects the first open window only when no title was set or loaded; First() throws if
-        /// no windows are listed at all.
+        /// Preselects the first open window only when no title was set or loaded; with no window
+        /// listed the title stays empty.
         /// </summary>
         public void InitDropdown()
         {
             if (string.IsNullOrEmpty(WindowTitle))
-                WindowTitle = AvailableWindows.First();
+                WindowTitle = AvailableWindows.FirstOrDefault();
         }
 
         #region overrides
