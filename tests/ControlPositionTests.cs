@@ -245,6 +245,27 @@ namespace BelveNex.Recorder.Core.Tests
             Assert.Equal(Steps(markup), Steps(reloaded.AMLMarkup));
         }
 
+        [Theory]
+        [InlineData(ControlInteractAction.GetItems)]
+        [InlineData(ControlInteractAction.GetSelectedItems)]
+        [InlineData(ControlInteractAction.GetSelectedItem)]
+        public void ReopenedDatasetStepSwitchedToAVariableReopensAsAVariableStep(ControlInteractAction action)
+        {
+            var vm = Record(new AnyNode());
+            vm.SelectedAction = action;
+            dynamic content = vm.ContentContext;
+            content.StoreVariableType = StoreVariableType.Dataset;
+            content.DatasetName = "rows";
+
+            var reloaded = Reload(vm.AMLMarkup);
+            content = reloaded.ContentContext;
+            content.StoreVariableType = StoreVariableType.Variable;
+            content.VariableName = "row";
+
+            content = Reload(reloaded.AMLMarkup).ContentContext;
+            Assert.Equal((StoreVariableType.Variable, "row"), ((StoreVariableType)content.StoreVariableType, (string)content.VariableName));
+        }
+
         [Fact]
         public void MenuItemStepSelectsTheChosenEntryAndReopensAsAMenuItemStep()
         {

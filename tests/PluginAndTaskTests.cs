@@ -53,6 +53,7 @@ namespace BelveNex.Recorder.Core.Tests
         [Theory]
         [InlineData(" Log in {first} RECORDINGID=\"rec-1\"", "\" Log in {first}\"")]
         [InlineData("no marker here", "\"no marker here\"")]
+        [InlineData("RECORDINGID=\"rec-1\" Log in", "\" Log in\"")]
         public void CommentStepRoundTripsThroughTheTaskReader(string body, string shown)
         {
             var comment = new CommentViewModel(new Comment { Body = body }, m_Coordinator, m_Messenger, new LoggedExceptions());

@@ -272,6 +272,7 @@ namespace BelveNex.Recorder.Core.Tests
         {
             var workspace = Start();
             workspace.AddWaitCommand.Execute(null);
+            workspace.Steps[0].StepLabel = "wait for \"Paid\", then go";
             workspace.AddKeyBoardInputCommand.Execute(null);
             ((KeyboardInputViewModel)workspace.Steps[1].ContentContext).Keystrokes = "hello";
             workspace.RunApplicationCommand.Execute(null);
@@ -298,6 +299,7 @@ namespace BelveNex.Recorder.Core.Tests
                 reopened.Steps.Select(s => s.GetType()));
             Assert.Equal(recordingId, reopened.RecorderConstruct.RecordID);
             Assert.False(reopened.IsDirty);
+            Assert.Equal("wait for \"Paid\", then go", reopened.Steps[0].StepLabel);
             Assert.Equal("hello", ((KeyboardInputViewModel)reopened.Steps[1].ContentContext).Keystrokes);
             Assert.Equal("Shop", ((WebSessionContentViewModel)reopened.Steps[5].ContentContext).WebSessionName);
 

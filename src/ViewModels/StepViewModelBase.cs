@@ -152,15 +152,15 @@ namespace BelveNex.Recorder.Core.ViewModels
                 return;
             }
             // Reverses ConvertPropertyBindingsToString. Doubled commas are first swapped for a
-            // quote so the split happens only on the single-comma separators, and each quote then
-            // goes back to a comma. A value that really contains a quote comes back as a comma.
-            var propertyBindings = text.Replace(",,", "\"").Split(',').ToList();
+            // NUL character so the split happens only on the single-comma separators, and each NUL
+            // then goes back to a comma.
+            var propertyBindings = text.Replace(",,", "\0").Split(',').ToList();
             var properties = typeof(RecorderStepConstruct).GetProperties();
             foreach (var item in propertyBindings)
             {
                 // Splits at the first equals sign only, so values that contain "=" stay whole. An
                 // item with no "=" makes kvp[1] throw when its name matches a property.
-                var kvp = item.Replace("\"", ",").Split(new[] { '=' }, 2);
+                var kvp = item.Replace("\0", ",").Split(new[] { '=' }, 2);
                 foreach (var property in properties)
                 {
                     if (property.Name == kvp[0])

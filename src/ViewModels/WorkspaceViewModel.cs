@@ -846,11 +846,12 @@ namespace BelveNex.Recorder.Core.ViewModels
         {
             // Execution runs on a worker thread so the UI stays responsive; progress comes back
             // through StepRuntimeStatusMessage and ExecutionStatusMessage.
+            // The executor receives a copy of the list, taken here on the UI thread, so later
+            // changes to Steps do not affect a run in progress. A null step means run all.
+            var steps = Steps.ToList();
             Task.Factory.StartNew(() =>
             {
-                // The executor receives a copy of the list, so later changes to Steps do not
-                // affect a run in progress. A null step means run all.
-                m_ExecutionService.StartExecution(Steps.ToList(), step);
+                m_ExecutionService.StartExecution(steps, step);
             });
         }
 

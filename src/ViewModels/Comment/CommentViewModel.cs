@@ -39,9 +39,9 @@ namespace BelveNex.Recorder.Core.ViewModels.Comment
                 int start = commentStep.Body.IndexOf(template);
                 int end = start < 0 ? start : commentStep.Body.IndexOf(@"""", start + template.Length);
                 // Removes from the character before RECORDINGID=" through the closing quote,
-                // taking the space before it too. For example, with start 10 and end 25 it removes
-                // 17 characters starting at 9.
-                this.Comments = $@"""" + (start < 0 ? commentStep.Body : commentStep.Body.Remove(start - 1, (end - start + 2))) + $@"""";
+                // taking the space before it too, if there is one. For example, with start 10 and
+                // end 25 it removes 17 characters starting at 9.
+                this.Comments = $@"""" + (start < 0 ? commentStep.Body : commentStep.Body.Remove(Math.Max(start - 1, 0), (end - Math.Max(start - 1, 0) + 1))) + $@"""";
             }
             catch (Exception)
             { }

@@ -184,6 +184,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
             if (this.StoreVariableType == StoreVariableType.Variable)
             {
                 getItemsBinder.ResultVariable = this.VariableName;
+                getItemsBinder.ResultDataset = null;
             }
             else
             {

@@ -236,6 +236,7 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
             {
                 getSelectedListBinder.Columns = ListItemQueryColumns.Selected;
                 getSelectedListBinder.ResultVariable = VariableName;
+                getSelectedListBinder.ResultDataset = null;
             }
             else
             {

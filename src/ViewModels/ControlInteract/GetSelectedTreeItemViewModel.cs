@@ -146,7 +146,10 @@ namespace BelveNex.Recorder.Core.ViewModels.ControlInteract
 
             // Store result to variable / dataset
             if (StoreVariableType == StoreVariableType.Variable)
+            {
                 binder.ResultVariable = VariableName;
+                binder.ResultDataset = null;
+            }
             else
             {
                 binder.ResultDataset = DatasetName;

@@ -202,10 +202,14 @@ namespace BelveNex.Recorder.Core.ViewModels.Run
             runBinder.CommandLine = CommandLine;
             runBinder.PostRun = PostRun;
             runBinder.RunAs = RunAs;
-            // An empty folder is never written. On an edit the binder keeps the folder it loaded.
+            // An empty folder is never written, and on an edit a cleared folder is removed.
             if (!string.IsNullOrEmpty(StartupFolder))
             {
                     runBinder.StartupFolder = StartupFolder;
+            }
+            else
+            {
+                    runBinder.StartupFolder = null;
             }
 
             runBinder.Save(param, ctx);
