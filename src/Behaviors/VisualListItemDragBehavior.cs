@@ -65,7 +65,7 @@ namespace BelveNex.Recorder.Core.Behaviors
 
 		/// <summary>
 		/// Type of the element inside each ListViewItem that is dimmed and copied into the floating
-		/// image during a single-item drag.
+		/// image during a single-item drag. Unset, or with no such element, the item itself is used.
 		/// </summary>
 		public static readonly DependencyProperty DragVisualTypeProperty =
 			 DependencyProperty.RegisterAttached(
@@ -147,7 +147,7 @@ namespace BelveNex.Recorder.Core.Behaviors
 			return (double)obj.GetValue(SourceOpacityProperty);
 		}
 
-		public static void SetSourceOpacitys(DependencyObject obj, double opacity)
+		public static void SetSourceOpacity(DependencyObject obj, double opacity)
 		{
 			obj.SetValue(SourceOpacityProperty, opacity);
 		}
@@ -325,7 +325,7 @@ namespace BelveNex.Recorder.Core.Behaviors
 						DataObject data = new DataObject(GetDataFormat(list), draggedItem.DataContext);
 
 						Type dragVisualType = GetDragVisualType(list);
-						UIElement dragVisual = draggedItem.FindVisualChild(dragVisualType) as UIElement;
+						UIElement dragVisual = (dragVisualType != null ? draggedItem.FindVisualChild(dragVisualType) as UIElement : null) ?? draggedItem;
 
 						DragDropEffects allowedDragDropEffects = GetAllowedDragDropEffects(list);
 

@@ -8,7 +8,7 @@ namespace BelveNex.Recorder.Core.Views.Dialogs
     public partial class WelcomeView : PresentationBase
     {
         #region Dependency Properties
-        private static readonly DependencyProperty PageIndexProperty = DependencyProperty.Register("PageIndex", typeof(int), typeof(WelcomeView), new FrameworkPropertyMetadata(null));
+        private static readonly DependencyProperty PageIndexProperty = DependencyProperty.Register("PageIndex", typeof(int), typeof(WelcomeView), new FrameworkPropertyMetadata(0));
         #endregion
 
         public WelcomeView()
