@@ -28,6 +28,8 @@ namespace BelveNex.Recorder.Core.Controls
                                                      new FrameworkPropertyMetadata(typeof(AutoCloseDelayedPopup)));
         }
 
+        private DispatcherTimer m_Timer;
+
         public AutoCloseDelayedPopup()
         {
             // Outside clicks do not close the popup; closing is left to the timer.
@@ -38,8 +40,10 @@ namespace BelveNex.Recorder.Core.Controls
         private void AutoCloseDelayedPopup_Opened(object sender, EventArgs e)
         {
             // A new timer starts on every open, reading DelayInterval at that moment, so changing
-            // it while open doesn't affect the current one.
-            var time = new DispatcherTimer();
+            // it while open doesn't affect the current one. The previous open's timer is stopped
+            // so it cannot close this open early.
+            m_Timer?.Stop();
+            var time = m_Timer = new DispatcherTimer();
             time.Interval = TimeSpan.FromMilliseconds(DelayInterval);
             time.Start();
             time.Tick += (b, d) =>

@@ -21,7 +21,7 @@ namespace BelveNex.Recorder.Core.Controls
         /// <summary>
         /// Height of the dropdown items collection.
         /// </summary>
-        public static readonly DependencyProperty MaxDropDownHeightProperty = DependencyProperty.Register("MaxDropDownHeight", typeof(double), typeof(MultiSelectComboBox), new FrameworkPropertyMetadata((PropertyChangedCallback)null));
+        public static readonly DependencyProperty MaxDropDownHeightProperty = DependencyProperty.Register("MaxDropDownHeight", typeof(double), typeof(MultiSelectComboBox), new FrameworkPropertyMetadata((PropertyChangedCallback)((d, e) => ((MultiSelectComboBox)d).multiSelectCombo.MaxDropDownHeight = (double)e.NewValue)));
 
         #endregion MaxDropDownHeight
 
@@ -34,7 +34,7 @@ namespace BelveNex.Recorder.Core.Controls
         /// <summary>
         /// Keyboard command to open the dropdown
         /// </summary>
-        public static RoutedCommand OpenDropDownCommand = new RoutedCommand();
+        public static RoutedCommand OpenDropDownCommand = new RoutedCommand("OpenDropDown", typeof(MultiSelectComboBox), new InputGestureCollection { new KeyGesture(Key.Down, ModifierKeys.Alt) });
 
         #endregion SelectedItems
 
@@ -51,10 +51,9 @@ namespace BelveNex.Recorder.Core.Controls
             get => (double)GetValue(MaxDropDownHeightProperty);
             set
             {
+                // The property's change callback passes the value on to the inner ComboBox, also
+                // when a binding or style sets it.
                 SetValue(MaxDropDownHeightProperty, value);
-                // Binding and styles set the value through the dependency property and skip this
-                // setter, so only direct assignment reaches the inner ComboBox.
-                this.multiSelectCombo.MaxDropDownHeight = value;
             }
         }
 
@@ -74,9 +73,6 @@ namespace BelveNex.Recorder.Core.Controls
         public MultiSelectComboBox()
         {
             InitializeComponent();
-            // OpenDropDownCommand is static, so each new instance adds one more Alt+Down gesture
-            // to the same shared list.
-            OpenDropDownCommand.InputGestures.Add(new KeyGesture(Key.Down, ModifierKeys.Alt));
         }
 
         #endregion Constructor
@@ -102,9 +98,9 @@ namespace BelveNex.Recorder.Core.Controls
         {
             // Example: Shift and Alt checked gives the text "Shift, Alt", in ItemsSource order.
             multiSelectCombo.Text = string.Join(", ", ItemsSource.Where(i => i.IsSelected).Select(i => i.DisplayName));
-            // MultiSelectComboBoxItem.Text is static, so every instance of this control writes to
-            // the same value and the last write wins.
-            MultiSelectComboBoxItem.Text = this.multiSelectCombo.Text;
+            // Each item of this control's own list carries the joined text.
+            foreach (var item in ItemsSource)
+                item.Text = this.multiSelectCombo.Text;
         }
 
         /// <summary>

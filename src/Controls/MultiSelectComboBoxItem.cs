@@ -13,10 +13,10 @@ namespace BelveNex.Recorder.Core.Controls
         private object _itemValue;
 
         /// <summary>
-        /// Shared by all items and set by MultiSelectComboBox from its joined text, so every item
+        /// Set by MultiSelectComboBox on each of its items from its joined text, so every item
         /// shows the control's full text from ToString.
         /// </summary>
-        public static string Text { get; set; }
+        public string Text { get; set; }
 
         public string DisplayName
         {

@@ -179,6 +179,8 @@ namespace BelveNex.Recorder.Core.Controls
                 m_Adorner.SetVerticalPosition(gridHeight);
                 m_Adorner.Visibility = Visibility.Visible;
             }
+            else
+                m_Adorner.Visibility = Visibility.Hidden;
 
             // Marking the event handled stops outer elements from handling the same drag.
             e.Handled = true;

@@ -128,6 +128,10 @@ namespace BelveNex.Recorder.Core.Controls
         private static void OnSelectedTextChanged(DependencyObject obj, DependencyPropertyChangedEventArgs args)
         {
             TextBox textbox = (TextBox)obj;
+            // A value set by a binding or style replaces the inner box's selection, as the setter
+            // does; the inner box's own changes come back equal and write nothing.
+            if (args.NewValue is string text && text != textbox.txtBox.SelectedText)
+                textbox.txtBox.SelectedText = text;
             RoutedPropertyChangedEventArgs<string> routedArgs = new RoutedPropertyChangedEventArgs<string>((string)args.OldValue, (string)args.NewValue, TextBox.SelectionChangedEvent);
             textbox.OnSelectionChanged(routedArgs);
         }
@@ -413,7 +417,7 @@ namespace BelveNex.Recorder.Core.Controls
             else if (FileBrowser == FileBrowserMode.FolderBrowserDialog)
             {
                 // The current text is used both as the initial folder and default name; if either
-                // is rejected, the retry opens an unconfigured dialog.
+                // is rejected, the retry opens a folder dialog with neither.
                 var dialog = new CommonOpenFileDialog() { IsFolderPicker = true, DefaultFileName = filePath, InitialDirectory = filePath };
 
                 try
@@ -425,9 +429,9 @@ namespace BelveNex.Recorder.Core.Controls
                 }
                 catch
                 {
-                    // The retry drops IsFolderPicker, so this fallback picks a file rather than a
-                    // folder.
-                    dialog = new CommonOpenFileDialog();
+                    // The retry keeps only IsFolderPicker, so this fallback still picks a folder.
+                    dialog.Dispose();
+                    dialog = new CommonOpenFileDialog() { IsFolderPicker = true };
                     try
                     {
                         if (dialog.ShowDialog() == CommonFileDialogResult.Ok)
@@ -440,6 +444,7 @@ namespace BelveNex.Recorder.Core.Controls
                         MessageBox.Show(R.CommonDialogError, R.Error);
                     }
                 }
+                dialog.Dispose();
             }
 
             // Null means the dialog was cancelled or failed, so the text is left as it was.

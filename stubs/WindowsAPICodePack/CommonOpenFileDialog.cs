@@ -11,7 +11,7 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
         Cancel,
     }
 
-    public class CommonOpenFileDialog
+    public class CommonOpenFileDialog : System.IDisposable
     {
         public bool IsFolderPicker { get; set; }
         public string DefaultFileName { get; set; }
@@ -29,6 +29,11 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
 
             FileName = dialog is OpenFolderDialog folder ? folder.FolderName : ((OpenFileDialog)dialog).FileName;
             return CommonFileDialogResult.Ok;
+        }
+
+        // The Code Pack's dialog holds a native dialog to release; WPF's dialogs hold nothing.
+        public void Dispose()
+        {
         }
     }
 }
