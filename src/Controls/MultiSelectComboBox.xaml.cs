@@ -34,7 +34,7 @@ namespace BelveNex.Recorder.Core.Controls
         /// <summary>
         /// Keyboard command to open the dropdown
         /// </summary>
-        public static RoutedCommand OpenDropDownCommand = new RoutedCommand("OpenDropDown", typeof(MultiSelectComboBox), new InputGestureCollection { new KeyGesture(Key.Down, ModifierKeys.Alt) });
+        public static RoutedCommand OpenDropDownCommand = new RoutedCommand();
 
         #endregion SelectedItems
 
@@ -54,6 +54,7 @@ namespace BelveNex.Recorder.Core.Controls
                 // The property's change callback passes the value on to the inner ComboBox, also
                 // when a binding or style sets it.
                 SetValue(MaxDropDownHeightProperty, value);
+                this.multiSelectCombo.MaxDropDownHeight = value;
             }
         }
 
@@ -73,6 +74,10 @@ namespace BelveNex.Recorder.Core.Controls
         public MultiSelectComboBox()
         {
             InitializeComponent();
+            // OpenDropDownCommand is static, so its Alt+Down gesture is added by the first
+            // instance only.
+            if (OpenDropDownCommand.InputGestures.Count == 0)
+                OpenDropDownCommand.InputGestures.Add(new KeyGesture(Key.Down, ModifierKeys.Alt));
         }
 
         #endregion Constructor
