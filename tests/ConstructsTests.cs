@@ -43,6 +43,27 @@ namespace BelveNex.Recorder.Core.Tests
         }
 
         [Fact]
+        public void NewSelectionReplacesTheEarlierLocator()
+        {
+            var construct = new BrowserBinderConstruct();
+            construct.LoadFromSelection(new BrowserSelectionEndedEventArgs { Element = new LocatedElement("input", new Dictionary<string, string> { ["id"] = "user" }, "frame/0") });
+            construct.LoadFromSelection(new BrowserSelectionEndedEventArgs { Element = new LocatedElement("input", new Dictionary<string, string> { ["name"] = "login" }, "frame/0") });
+            var binder = new BrowserBinder();
+            construct.PopulateBinderForAMLCreation(binder);
+            Assert.Equal((null, false, "login", true), (binder.Id, binder.IsFindByIdEnabled, binder.Name, binder.IsFindByNameEnabled));
+        }
+
+        [Fact]
+        public void LoadedBinderKeepsItsAttributesWhenPopulatedBack()
+        {
+            var binder = new BrowserBinder { IsFindByAttributeEnabled = true, Attributes = { new HtmlAttribute { Name = "class", Value = "wide" } } };
+            var construct = new BrowserBinderConstruct();
+            construct.LoadFromIncomingAML(binder);
+            construct.PopulateBinderForAMLCreation(binder);
+            Assert.Equal(new[] { "class=wide" }, binder.Attributes.Select(a => a.Name + "=" + a.Value));
+        }
+
+        [Fact]
         public void SelectionWithoutElementIsRejected()
         {
             var construct = new BrowserBinderConstruct();

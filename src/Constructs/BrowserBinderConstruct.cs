@@ -134,6 +134,7 @@ namespace BelveNex.Recorder.Core.Constructs
         {
             // Make sure we didn't have previous data loaded
             ParentTable = null;
+            Id = Name = Tag = Content = MatchIndex = null;
 
             // Always load our DOM path
             FramePath = browserBinder.DomPath;
@@ -162,10 +163,11 @@ namespace BelveNex.Recorder.Core.Constructs
             // Get Attributes
             IsFindAttributeEnabled = browserBinder.IsFindByAttributeEnabled;
             // When attribute matching is off the list is still replaced with an empty one, so
-            // PopulateBinderForAMLCreation can iterate it without a null check.
+            // PopulateBinderForAMLCreation can iterate it without a null check. A copy is kept, so
+            // populating that same binder back does not clear the construct's list with its own.
             if (IsFindAttributeEnabled)
             {
-                Attributes = browserBinder.Attributes;
+                Attributes = new List<HtmlAttribute>(browserBinder.Attributes);
             }
             else
             {
@@ -227,6 +229,8 @@ namespace BelveNex.Recorder.Core.Constructs
         {
             Attributes = new List<HtmlAttribute>();
             FramePath = locatedElement.Path;
+            // Locators of an earlier selection are dropped, so only this element's are kept.
+            Id = Name = Tag = null;
 
             // Locator priority: a non-blank Id is used alone, otherwise a non-blank Name alone,
             // and only when both are blank are Tag and the common attributes collected. An element
