@@ -309,6 +309,15 @@ namespace BelveNex.Recorder.Core.Tests
         }
 
         [Fact]
+        public void AStepWithoutRecorderPropertiesBeforeARecordedOneLoadsOnItsOwn()
+        {
+            var file = Path.Combine(m_Folder, "builder.aml");
+            File.WriteAllLines(file, new[] { "<AMREGION DESCRIPTION=\"Orders\" RECORDING=\"True\" RECORDINGID=\"r\" />", "<AMWINDOWFOCUS WINDOWTITLE=\"Orders\" />",
+                "<AMWINDOWFOCUS WINDOWTITLE=\"Orders\" AM_RECORDERPROPERTIES=\"StepID=7,StepLabel=OK\" />", "<AMENDREGION RECORDINGID=\"r\" />" });
+            Assert.Equal(2, Start(file).Steps.Count);
+        }
+
+        [Fact]
         public void HandOffFilesAreReadAndDeleted()
         {
             var workspace = Start();

@@ -187,6 +187,7 @@ namespace BelveNex.Recorder.Core.Helpers
                     //We will need the RecordingID so we can set it when saving with a new RecordingID. If we dont set it with new RecordingID then LastStep might not be an EndRegion
                     _RecordingID = region.RecordingId;
 
+                    _EndRegionVersionID = null;
                     // remove and store off the last EndRegion step so VersionID is retained if different than generated endstep
                     if (region.LastStep is BelveNex.Tasks.EndRegion)
                     {
@@ -447,9 +448,9 @@ namespace BelveNex.Recorder.Core.Helpers
             var secondStepProperKey = secondAmlParam.GetString("AM_RECORDERPROPERTIES");
             #endregion
 
-            // Throws if the first step has no AM_RECORDERPROPERTIES value, since Equals is called
-            // on it.
-            if (firstStepProperKey.Equals(secondStepProperKey))
+            // A first step with no AM_RECORDERPROPERTIES value was not recorded, so it combines
+            // with nothing.
+            if (firstStepProperKey != null && firstStepProperKey.Equals(secondStepProperKey))
             {
                 toReturn = true;
             }
