@@ -78,6 +78,8 @@ namespace BelveNex.Recorder.Core.Helpers
         private List<string> m_Sessionmarkers = new List<string>();
         private int _sessionCounter = 0;
         protected BelveNex.Plugins.Dissection.Shelob.Adapters.BrowserAdapter? m_CurrentAdapter;
+        // Guards the current window, adapter and highlight between hover tasks and the click.
+        private readonly object m_SyncLock = new object();
 
         #endregion
 
@@ -237,7 +239,7 @@ namespace BelveNex.Recorder.Core.Helpers
             {
                 DirectoryInfo dir = new DirectoryInfo(BelveNex.Plugins.Dissection.Shelob.Cores.Selenium.BrowserSelenium.GetWebDriverDirectory());
                 // Takes every WebDriver data file, newest first. A file is matched to a window
-                // when its name contains the decimal value of that window's main handle.
+                // when its name is "WebDriverData_<handle>.data" for that window's main handle.
                 var files = dir.EnumerateFiles(string.Format("WebDriverData_{0}.data", "*")).OrderByDescending(t => t.CreationTime);
                 // Only processes that own a main window count, so the browser window handle serves
                 // as the key for each session.
@@ -248,27 +250,25 @@ namespace BelveNex.Recorder.Core.Helpers
                 {
                     foreach (var windowProcess in windowProcesses)
                     {
-                        if (!f.Name.Contains(windowProcess.Item1.ToString()))
+                        if (!f.Name.Equals(Path.GetFileName(string.Format(template, windowProcess.Item1.ToString())), StringComparison.OrdinalIgnoreCase))
                         {
                             continue;
                         }
 
-                        // The file is re-read through the template built from the handle. This is
-                        // the same file only when its name is exactly
-                        // "WebDriverData_<handle>.data".
+                        // The file is re-read through the template built from the handle, which
+                        // names this same file.
                         var content = File.ReadAllText(string.Format(template, windowProcess.Item1.ToString()), Encoding.UTF8);
                         // The file content is ";"-separated: service URL, session id, tab info,
                         // session name. A file with fewer than four parts is passed over.
                         var metas = content.Split(';');
                         if (metas.Length > 3)
                         {
-                            var window = Engine.FromWindowHandle(SupportedEngines, windowProcess.Item1);
+                            using var window = Engine.FromWindowHandle(SupportedEngines, windowProcess.Item1);
                             if (window != null)
                             {
 
                                 // Only Chrome, Firefox and Edge processes are accepted. Any other
-                                // process name throws, and the throw is swallowed below. Browsers
-                                // already found are kept, but the rest of the scan stops.
+                                // process is passed over, and the scan goes on.
                                 var pair = BelveNex.Plugins.Dissection.Shelob.Adapters.BrowserAdapter.BrowserProcessNames.FirstOrDefault(pn => (pn.Key == BelveNex.Plugins.Dissection.Shelob.BrowserType.Chrome || pn.Key == BelveNex.Plugins.Dissection.Shelob.BrowserType.Firefox || pn.Key == BelveNex.Plugins.Dissection.Shelob.BrowserType.Edge) && pn.Value == windowProcess.Item2);
                                 BelveNex.Plugins.Dissection.Shelob.BrowserType type = BelveNex.Plugins.Dissection.Shelob.BrowserType.Chrome;
                                 if (!string.IsNullOrEmpty(pair.Value))
@@ -277,7 +277,7 @@ namespace BelveNex.Recorder.Core.Helpers
                                 }
                                 else
                                 {
-                                    throw new Exception("Not supported browser");
+                                    continue;
                                 }
                                 var construct = new BrowserInfoConstruct()
                                 {
@@ -289,8 +289,8 @@ namespace BelveNex.Recorder.Core.Helpers
                                     BrowserType = type
                                 };
 
-                                // Add throws on a duplicate handle. If two files match the same
-                                // window, the second is dropped along with the rest of the scan.
+                                // Only the file named for this handle matches it, so each handle
+                                // is added once.
                                 m_AvailableBrowsers.Add(windowProcess.Item1, construct);
                             }
                         }
@@ -340,6 +340,10 @@ namespace BelveNex.Recorder.Core.Helpers
                         // Element selection mode is started on the browser side. SendTheSelection
                         // later collects the picked element through EndSelection.
                         m_CurrentAdapter.BeginSelection(BelveNex.Plugins.Dissection.Shelob.SelectionMode.DescendantElement);
+                    }
+                    else
+                    {
+                        window?.Dispose();
                     }
                 }
             }
@@ -725,11 +729,14 @@ namespace BelveNex.Recorder.Core.Helpers
             try
             {
                 // The hit-test runs on a thread-pool task so the global mouse hook returns
-                // quickly. As a result, SynchronizeAt may run off the UI thread and may overlap
-                // with a later call.
+                // quickly. As a result, SynchronizeAt may run off the UI thread; the lock keeps it
+                // from overlapping a later call or the click resolution.
                 Task.Factory.StartNew(() =>
                 {
-                    SynchronizeAt(e.X, e.Y, true);
+                    lock (m_SyncLock)
+                    {
+                        SynchronizeAt(e.X, e.Y, true);
+                    }
                 });
             }
             catch (Exception ex)
@@ -766,7 +773,10 @@ namespace BelveNex.Recorder.Core.Helpers
                 Thread.Sleep(500);
                 System.Windows.Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(delegate
                 {
-                    SendTheSelection(mousePoint);
+                    lock (m_SyncLock)
+                    {
+                        SendTheSelection(mousePoint);
+                    }
                 }));
             });
 
