@@ -54,7 +54,6 @@ namespace BelveNex.Recorder.Core.Controls
                 // The property's change callback passes the value on to the inner ComboBox, also
                 // when a binding or style sets it.
                 SetValue(MaxDropDownHeightProperty, value);
-                this.multiSelectCombo.MaxDropDownHeight = value;
             }
         }
 
